@@ -1,0 +1,12 @@
+[System.Serializable]
+public enum ArrayType
+{
+    Float,
+    Int32,
+    Bool,
+    String,
+    Vector2,
+    Vector3,
+    Quaternion,
+    Color,
+}
