@@ -53,15 +53,15 @@ public class Genome
 	
 	public virtual void FromArray(float[] ar) {
 		fitness = ar[0];
-		float limbscount = ar[1];
+		likeFitness = ar[1];
 		tests = (int) ar[2];
 		mutations = (int) ar[3];
 		crossovers = (int) ar[4];
 		generations = (int) ar[5];
 		environment = (int) ar[6];
-		float neuronscount = ar[7];
-		float linkscount = ar[8];
-		float linksinlimbscount = ar[9];
+		float limbscount = ar[7];
+		float neuronscount = ar[8];
+		float linkscount = ar[9];
 		int posindex = 10;
 		UnityScript.Lang.Array limbsarray = new UnityScript.Lang.Array();
 		UnityScript.Lang.Array linksCountArray = new UnityScript.Lang.Array();

@@ -24,6 +24,11 @@ public class GenomeLimb
 	public float jointmax;
 	public float jointy;
 	public float jointz;
+	public bool ssym;
+	public float force;
+	public int scolor;
+	public int iscolor;
+	public int isemission;
 	public GenomeLimb() {
 		limbtype = 1;
 		limbs = new UnityScript.Lang.Array();

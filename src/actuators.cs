@@ -42,6 +42,8 @@ public class actuators : MonoBehaviour
     private float ly;
     private float lz;
     public Quaternion rotQuat;
+    public float maxtorque;
+    public bool selected;
 
     public actuators()
     {

@@ -150,7 +150,7 @@ public class creaturecare : MonoBehaviour {
                 sens = (sensors)par2.GetComponent(typeof(sensors));
                 sens.sensortype = limb.limbtype;
             }
-            sens.c = creature;
+            sens.Subject = creature;
         }
         act2 = (actuators)par2.GetComponent(typeof(actuators));
         if(limb.force>0)
@@ -319,7 +319,7 @@ public class creaturecare : MonoBehaviour {
             rNAr.Add(rN);
         }
         cre.nn.neurons = (object[])(object)rNAr.ToBuiltin(typeof(rNeuron));
-        cre.nn.ln = cre.nn.neurons.Length;
+        cre.nn.NeuronCount = cre.nn.neurons.Length;
         foreach(GenomeLink o in genome.links)
         {
             rL = new rLink();
@@ -330,7 +330,7 @@ public class creaturecare : MonoBehaviour {
         }
         Transform brain = addLimb(null, (GenomeLimb)genome.limbs[0], 0, false, false, true, cre, rLAr);
         cre.nn.links = (object[])(object)rLAr.ToBuiltin(typeof(rLink));
-        cre.nn.ll = cre.nn.links.Length;
+        cre.nn.LinkCount = cre.nn.links.Length;
         cre.brain = brain;
         cre.evaltime = RuntimeServices.UnboxSingle(evaltime);
         addTarget(cre, targetdistance);
@@ -347,7 +347,7 @@ public class creaturecare : MonoBehaviour {
         else {
             putOnGround(cre);
             sfit = (selffitness)brain.GetComponent(typeof(selffitness));
-            sfit.c = cre;
+            sfit.Subject = cre;
             r = cre;
         }
         return r;
@@ -372,7 +372,7 @@ public class creaturecare : MonoBehaviour {
         c = GameObject.Find("body(Clone)");
         if(c!=null) {
             selffitness sFit = (selffitness)c.GetComponent("selffitness");
-            Creature d = (Creature)sFit.c;
+            Creature d = (Creature)sFit.Subject;
             killCreature(d);
         }
     }

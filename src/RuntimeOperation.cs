@@ -1,0 +1,2 @@
+// The operation a neuron runs: rNeuron keeps one for each neuron type.
+public delegate void RuntimeOperation();

@@ -1,0 +1,64 @@
+// Starts the game as the player does, with its builders and loop, saved data in a new temporary
+// folder and frames of a fixed length, and carries out the player's commands.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Game
+{
+    // Puts the scripts' static settings back to their first values, as a new process has them.
+    public static void ResetStatics()
+    {
+        foreach (Type type in typeof(main_menu).Assembly.GetTypes())
+            type.TypeInitializer?.Invoke(null, null);
+    }
+
+    public static string NewDataFolder()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "creatures-test-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", folder);
+        return folder;
+    }
+
+    // Starts the level afresh; the saved data stay unless keepData is false.
+    public static void Start(string level, bool keepData = false)
+    {
+        if (!keepData)
+            NewDataFolder();
+        Engine.Reset();
+        ResetStatics();
+        Scenes.Register();
+        Time.captureFramerate = 25;
+        Engine.LoadLevelNow(level);
+    }
+
+    public static void Run(params string[] commands)
+    {
+        foreach (string command in commands)
+            Program.Command(command);
+    }
+
+    // What the commands print.
+    public static string Output(params string[] commands)
+    {
+        TextWriter saved = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            Run(commands);
+        }
+        finally
+        {
+            Console.SetOut(saved);
+        }
+        return output.ToString();
+    }
+
+    public static T Find<T>(string name) where T : Component => (T)GameObject.Find(name).GetComponent(typeof(T));
+
+    public static int Count(string name) => Engine.Objects().Count(g => g.name == name);
+}
