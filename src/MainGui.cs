@@ -37,6 +37,22 @@ public class MainGui : MonoBehaviour
         infoText = string.Empty;
     }
 
+    public virtual void Start()
+    {
+        toolbarContent = new object[] {
+            new GUIContent(larrowicon, "Browse the creatures in the evolution: previous"),
+            new GUIContent(rarrowicon, "Browse the creatures in the evolution: next"),
+            new GUIContent(crownicon, "Shows the best creature evolved so far, the champion"),
+            new GUIContent(hearticon, "Support the active creature with love: it gets more children"),
+            new GUIContent(trashicon, "Trashes the active creature and removes it from genofond"),
+            new GUIContent(saveicon, "Saves the active creature to the library"),
+            new GUIContent(loadicon, "Loads all the creatures saved so far"),
+            new GUIContent(recordicon, "Record image sequence, will record to:" + Application.persistentDataPath),
+            new GUIContent(infoicon, "Display the basic information about the current creature"),
+            new GUIContent(backicon, "Back to main menu")
+        };
+    }
+
     public virtual  void  saveGenome(){
 		if(rootscript.genapproach){
 		var fit= RootScript.fitnesslimits(RootScript.championpool);

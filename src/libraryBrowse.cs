@@ -40,6 +40,26 @@ public class libraryBrowse : MonoBehaviour
         infoText = string.Empty;
     }
 
+    public virtual void Start()
+    {
+        genopool = GenomeStorage.loadGenome();
+        chosen = new bool[genopool.length];
+        toolbarContent = new object[] {
+            new GUIContent(larrowicon, "Previous creature in the library"),
+            new GUIContent(rarrowicon, "Next creature in the library"),
+            new GUIContent(puticon, "Choose the creature for the evolution"),
+            new GUIContent(evolicon, "Evolve the chosen creatures"),
+            new GUIContent(trashicon, "Trashes the creature and removes it from the library"),
+            new GUIContent(saveicon, "Saves the changes of the library"),
+            new GUIContent(loadicon, "Loads the library again"),
+            new GUIContent(recordicon, "Record image sequence, will record to:" + Application.persistentDataPath),
+            new GUIContent(infoicon, "Display the basic information about the current creature"),
+            new GUIContent(backicon, "Back to main menu")
+        };
+        if (genopool.length > 0)
+            addC();
+    }
+
     public virtual Creature addC() {
         var c = CreatureCare.addCreature(new Vector3(0, 150, 0), Quaternion.identity, (Genome)genopool[cspect], 10000);
         FollowCamera.target = (Transform)c.limbs[0];

@@ -101,6 +101,27 @@ public class main_menu : MonoBehaviour
 	}
 
 	
+	public virtual void Awake()
+	{
+		DontDestroyOnLoad(this);
+		skins = new Texture2D[3] { skin1icon, skin2icon, skin3icon };
+		if (PlayerPrefs.HasKey("topo"))
+		{
+			enableTopo = IntToBool(PlayerPrefs.GetInt("topo"));
+			enableGenerations = PlayerPrefs.GetInt("gene");
+			genopoolsize = PlayerPrefs.GetInt("gsize");
+			evaltime = PlayerPrefs.GetInt("evaltime");
+			maxpopulationtotal = PlayerPrefs.GetInt("maxpop");
+			defineLegs = IntToBool(PlayerPrefs.GetInt("dlegs"));
+			legs = PlayerPrefs.GetInt("legs");
+			legParts = PlayerPrefs.GetInt("legParts");
+			fitnessType = PlayerPrefs.GetInt("fitnessType");
+			cont = IntToBool(PlayerPrefs.GetInt("cont"));
+			activeSkin = PlayerPrefs.GetInt("skin");
+			environment = PlayerPrefs.GetInt("envir");
+		}
+	}
+
 	[Boo.Lang.DuckTyped]
 	public virtual object mySlider(object prop, object low, object high, object str)
 	{
