@@ -58,6 +58,15 @@ public static class Game
         return output.ToString();
     }
 
+    // A random genome cut down to its body, so that its creature has no limbs that intersect.
+    public static Genome Body(float fitness)
+    {
+        Genome genome = GenomeEvolver.generateGenome(1, 1, 0);
+        ((GenomeLimb)genome.limbs[0]).limbs.Clear();
+        genome.fitness = fitness;
+        return genome;
+    }
+
     public static T Find<T>(string name) where T : Component => (T)GameObject.Find(name).GetComponent(typeof(T));
 
     public static int Count(string name) => Engine.Objects().Count(g => g.name == name);

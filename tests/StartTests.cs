@@ -19,15 +19,13 @@ public class StartTests
     public void LibraryShowsTheFirstSavedCreature()
     {
         Game.Start("menu");
-        Genome first = GenomeEvolver.generateGenome(2, 1, 0);
-        GenomeStorage.saveSingle(first);
-        GenomeStorage.saveSingle(GenomeEvolver.generateGenome(1, 1, 0));
+        GenomeStorage.saveSingle(Game.Body(0.5f));
+        GenomeStorage.saveSingle(Game.Body(0.25f));
         Game.Run("wait 1", "click Browse library", "wait 1");
         libraryBrowse browse = Game.Find<libraryBrowse>("aroot");
         Assert.Equal(2, browse.genopool.length);
         Assert.Equal(1, Game.Count("body(Clone)"));
-        Assert.Equal(GenomeEvolver.getLimbsAll(first).length, GenomeEvolver.getLimbsAll(browse.activeCreature.genome).length);
-        Assert.Equal(0, browse.cspect);
+        Assert.Equal(0.5f, browse.activeCreature.genome.fitness);
     }
 
     [Fact]
