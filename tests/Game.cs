@@ -3,17 +3,25 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 public static class Game
 {
-    // Puts the scripts' static settings back to their first values, as a new process has them.
+    private static readonly (FieldInfo field, object value)[] statics = typeof(main_menu).Assembly.GetTypes()
+        .Where(t => !t.Name.StartsWith("<"))
+        .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+        .Where(f => !f.IsLiteral && !f.IsInitOnly)
+        .Select(f => (f, f.GetValue(null)))
+        .ToArray();
+
+    // Puts the scripts' static fields back to their first values, as a new process has them.
     public static void ResetStatics()
     {
-        foreach (Type type in typeof(main_menu).Assembly.GetTypes())
-            type.TypeInitializer?.Invoke(null, null);
+        foreach ((FieldInfo field, object value) in statics)
+            field.SetValue(null, value is UnityScript.Lang.Array ? new UnityScript.Lang.Array() : value is System.Array a ? a.Clone() : value);
     }
 
     public static string NewDataFolder()
@@ -31,7 +39,7 @@ public static class Game
         Engine.Reset();
         ResetStatics();
         Scenes.Register();
-        Time.captureFramerate = 25;
+        Time.captureFramerate = 70;
         Engine.LoadLevelNow(level);
     }
 

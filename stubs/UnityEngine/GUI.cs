@@ -44,10 +44,9 @@ namespace UnityEngine
         }
 
         private static List<Control> drawing = new List<Control>();
-        private static string click;
+        private static readonly List<string> clicks = new List<string>();
         private static int toolbar = -1;
-        private static string sliderLabel;
-        private static float sliderValue;
+        private static readonly Dictionary<string, float> sliders = new Dictionary<string, float>();
         private static string lastLabel;
 
         public static List<Control> LastPass { get; private set; } = new List<Control>();
@@ -55,20 +54,16 @@ namespace UnityEngine
         public static string tooltip => string.Empty;
 
         // The player's input for the next OnGUI pass.
-        public static void Click(string text) => click = text;
+        public static void Click(string text) => clicks.Add(text);
         public static void SelectToolbar(int index) => toolbar = index;
 
-        public static void SetSlider(string label, float value)
-        {
-            sliderLabel = label;
-            sliderValue = value;
-        }
+        public static void SetSlider(string label, float value) => sliders[label] = value;
 
         internal static void Clear()
         {
-            click = null;
+            clicks.Clear();
             toolbar = -1;
-            sliderLabel = null;
+            sliders.Clear();
             drawing = new List<Control>();
             LastPass = new List<Control>();
             enabled = true;
@@ -83,9 +78,9 @@ namespace UnityEngine
         internal static void EndPass()
         {
             LastPass = drawing;
-            click = null;
+            clicks.Clear();
             toolbar = -1;
-            sliderLabel = null;
+            sliders.Clear();
         }
 
         internal static void Add(string kind, string text, string state = null)
@@ -95,10 +90,7 @@ namespace UnityEngine
 
         internal static bool Clicked(string text)
         {
-            if (!enabled || click == null || click != text)
-                return false;
-            click = null;
-            return true;
+            return enabled && clicks.Remove(text);
         }
 
         internal static void Labelled(string text)
@@ -109,11 +101,8 @@ namespace UnityEngine
 
         internal static float Slider(float value, float low, float high)
         {
-            if (enabled && sliderLabel != null && sliderLabel == lastLabel)
-            {
-                value = Mathf.Clamp(sliderValue, low, high);
-                sliderLabel = null;
-            }
+            if (enabled && lastLabel != null && sliders.Remove(lastLabel, out float wanted))
+                value = Mathf.Clamp(wanted, low, high);
             Add("HorizontalSlider", lastLabel, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
             return value;
         }
