@@ -177,7 +177,7 @@ return ;
 
 					RootScript.fresh.Clear();
 					for (var i = 0; i<80;i++)
-						GenomeEvolver.newOffsprings(new Genome[]{CreatureCare.activeCreature.genome},RootScript.fresh,-1000f,RootScript.TOPOENABLED);
+						StartCoroutine(GenomeEvolver.newOffsprings(new UnityScript.Lang.Array(CreatureCare.activeCreature.genome),RootScript.fresh,-1000f,RootScript.TOPOENABLED));
 
 					for (var i = 0; i<10;i++)
 						RootScript.fresh.Add((Genome)CreatureCare.activeCreature.genome);

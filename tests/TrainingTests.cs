@@ -1,0 +1,212 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class TrainingTests
+{
+    private rootscript rs;
+    private creaturecare care;
+    private MainGui gui;
+
+    // Starts training from the tweak menu with a small genofond, evaluation time 5 and population 5.
+    private void Train(params string[] tweaks)
+    {
+        Game.Start("menu");
+        Game.Run("wait 0.5", "click Tweak training", "wait 0.5", "set genofond size 10", "set evaluation time 5", "set maximum population 5");
+        Game.Run(tweaks);
+        Game.Run("wait 0.5", "click Start", "wait 0.5");
+        rs = Game.Find<rootscript>("aroot");
+        care = Game.Find<creaturecare>("aroot");
+        gui = Game.Find<MainGui>("aroot");
+    }
+
+    private static Genome[] Genomes(UnityScript.Lang.Array pool) => pool.Cast<Genome>().ToArray();
+
+    [Fact]
+    public void ContinuousTrainingScoresCreaturesAndBreedsTheirGenomes()
+    {
+        Train();
+        Game.Run("wait 8");
+        Assert.Equal(5, care.livingAr.length);
+        Assert.All(care.livingAr.Cast<Creature>(), c => Assert.Equal(0, c.intersects));
+        Creature moved = (Creature)care.livingAr[0];
+        Genome movedGenome = moved.genome;
+        moved.brain.Translate(new Vector3(10, 0, 0), Space.World);
+        Game.Run("wait 7");
+        Assert.True(rs.genopool.length >= 5);
+        Assert.All(Genomes(rs.genopool), g => Assert.Equal(1, g.tests));
+        Assert.Contains(movedGenome, Genomes(rs.genopool));
+        Assert.True(movedGenome.fitness > 0.1f);
+        Assert.DoesNotContain(moved, care.livingAr.Cast<Creature>());
+        Game.Run("wait 20");
+        Assert.Contains(Genomes(rs.fresh).Concat(care.livingAr.Cast<Creature>().Select(c => c.genome)), g => g.mutations + g.crossovers > 0);
+        Assert.True(rs.genopool.length <= 12);
+    }
+
+    [Fact]
+    public void GenerationsApproachMakesGenerationsAndKeepsTheirChampions()
+    {
+        Train("click Generations approach");
+        Assert.Contains(GUI.LastPass, c => c.kind == "Box" && c.text == "Creating generation 1");
+        Game.Run("wait 40");
+        Assert.True(rs.generations >= 2);
+        Assert.True(rs.championpool.length >= 1);
+    }
+
+    [Fact]
+    public void ChampionIsTheBestGenomeShownApart()
+    {
+        Train();
+        Game.Run("wait 14");
+        Genome best = (Genome)rs.genopool[1];
+        best.fitness = 5f;
+        Game.Run("wait 1.5");
+        Assert.Same(best, rs.champion.genome);
+        Assert.Equal(-220f, ((Transform)rs.champion.limbs[0]).position.z, 0.01f);
+        Assert.Contains(rs.champion, care.livingAr.Cast<Creature>());
+    }
+
+    [Fact]
+    public void SpectatingFollowsTheActiveCreature()
+    {
+        Train();
+        Game.Run("wait 3", "toolbar 8", "wait 0.5");
+        Transform first = (Transform)care.activeCreature.limbs[0];
+        Assert.Same(first, Game.Find<camerafollow>("aMain Camera").target);
+        Assert.Equal(first.position.y + 20, GameObject.Find("cspot").transform.position.y, 0.01f);
+        Assert.Contains(" neurons", gui.infoText);
+        Assert.Contains(" tests finished", gui.infoText);
+        Assert.Contains(GUI.LastPass, c => c.kind == "Box" && c.text.Contains("body parts"));
+    }
+
+    [Fact]
+    public void LoveBreedsTheActiveCreature()
+    {
+        Train();
+        Game.Run("wait 3");
+        Genome loved = care.activeCreature.genome;
+        Game.Run("toolbar 3", "wait 1");
+        Assert.Equal(3f, loved.likeFitness);
+        Genome[] queued = Genomes(rs.fresh).Concat(care.livingAr.Cast<Creature>().Select(c => c.genome)).ToArray();
+        Assert.Equal(11, queued.Count(g => g == loved));
+        Assert.True(queued.Count(g => g != loved) >= 80);
+    }
+
+    [Fact]
+    public void ToolbarBrowsesTrashesSavesLoadsAndGoesBack()
+    {
+        Train();
+        Game.Run("wait 3");
+        Creature active = care.activeCreature;
+        Game.Run("toolbar 1", "wait 0.1");
+        Assert.NotSame(active, care.activeCreature);
+        Game.Run("toolbar 0", "wait 0.1");
+        Assert.Same(active, care.activeCreature);
+        Game.Run("toolbar 5", "wait 0.1");
+        Assert.Equal(1, PlayerPrefs.GetInt("ccount"));
+        Game.Run("toolbar 4", "wait 0.1");
+        Assert.Equal(-5f, active.genome.likeFitness);
+        Assert.DoesNotContain(active, care.livingAr.Cast<Creature>());
+        Assert.Equal(0, active.limbs.length);
+        Game.Run("toolbar 6", "wait 0.05");
+        Assert.Contains(Genomes(rs.fresh), g => ((float[])g.ToArray(g)).SequenceEqual(PlayerPrefsX.GetFloatArray("c_0")));
+        Game.Run("toolbar 9", "wait 0.1");
+        Assert.Equal("menu", Application.loadedLevelName);
+        Assert.Equal(1, Engine.Objects().Count(g => g.name == "settings"));
+    }
+
+    [Fact]
+    public void WaterTrainingFloatsCreaturesAndSearchesForTargets()
+    {
+        Train("click Water", "wait 0.5", "click Searching", "click Define initial limbs", "wait 0.5", "set Limbs 3", "set Limb parts 1", "click Enable topological mutations");
+        Assert.True(RenderSettings.fog);
+        Assert.Equal(4, rs.fitnesstype);
+        Assert.Equal(3, rs.STARTLIMBS);
+        Assert.False(rs.TOPOENABLED);
+        Game.Run("wait 3");
+        Creature c = (Creature)care.livingAr[0];
+        Assert.Equal(5f, c.limbs.Cast<Transform>().Min(l => l.collider.bounds.min.y), 0.01f);
+        Assert.False(c.brain.rigidbody.useGravity);
+        Game.Run("wait 6");
+        Vector3 firstTarget = c.targetpos.position;
+        Game.Run("wait 2");
+        Assert.NotEqual(firstTarget, c.targetpos.position);
+    }
+
+    [Theory]
+    [InlineData(0, "Speed")]
+    [InlineData(1, "Height")]
+    [InlineData(2, "Jump")]
+    [InlineData(3, "Walking")]
+    [InlineData(4, "Searching")]
+    [InlineData(5, "Complex search")]
+    public void EachFitnessTypeScoresAMovedCreature(int type, string cell)
+    {
+        Train("click " + cell);
+        Assert.Equal(type, rs.fitnesstype);
+        Game.Run("wait 7.5");
+        Creature c = (Creature)care.livingAr[0];
+        Vector3 toTarget = c.targetpos.position - c.brain.position;
+        toTarget.y = 0;
+        foreach (Transform limb in c.limbs)
+            limb.Translate(toTarget.normalized * 3 + new Vector3(0, 2, 0), Space.World);
+        Game.Run("wait 7");
+        Assert.Equal(1, c.genome.tests);
+        Assert.True(c.genome.fitness > 0.001f);
+    }
+
+    [Fact]
+    public void ContinueTrainingBreedsTheSavedGenomes()
+    {
+        Game.Start("menu");
+        Genome saved = Game.Body(0.5f);
+        GenomeStorage.saveSingle(Game.Body(0.25f));
+        GenomeStorage.saveSingle(saved);
+        Game.Run("wait 0.5", "click Tweak training", "wait 0.5", "click Continue in previous training", "wait 0.5", "click Start", "wait 3");
+        rs = Game.Find<rootscript>("aroot");
+        care = Game.Find<creaturecare>("aroot");
+        Assert.True(rs.cont);
+        Assert.Contains(care.livingAr.Cast<Creature>(), c => c.genome.fitness == 0.5f && c.genome.tests == 0 && ((GenomeLimb)c.genome.limbs[0]).limbs.length == 0);
+    }
+
+    [Fact]
+    public void SlowFramesLowerThePopulationAndFastFramesRaiseIt()
+    {
+        Train("set maximum population 20");
+        Game.Run("wait 6");
+        Creature[] before = care.livingAr.Cast<Creature>().ToArray();
+        Time.captureFramerate = 25;
+        Game.Run("wait 2");
+        Assert.Equal(3f, rs.maxpopulation);
+        Assert.True(care.livingAr.length <= 3);
+        Assert.Contains(before, c => c.limbs.length == 0 && c.genome.tests == 0);
+        Time.captureFramerate = 70;
+        Game.Run("wait 3");
+        Assert.True(rs.maxpopulation > 4f);
+    }
+
+    [Fact]
+    public void QuittingSavesTheBestGenomes()
+    {
+        Train();
+        Game.Run("wait 15");
+        rs.maxfitness = 0f;
+        Game.Run("quit");
+        Assert.True(PlayerPrefs.GetInt("ccount") >= 5);
+    }
+
+    [Fact]
+    public void AWeekOfTrainingSavesAndReloadsWithTheGenofond()
+    {
+        Train();
+        Game.Run("wait 15");
+        rs.maxfitness = 0f;
+        Time.levelLoadTime -= 604800;
+        Game.Run("wait 0.1");
+        Assert.True(Engine.Quitting);
+        Assert.True(PlayerPrefs.GetInt("ccount") >= 10);
+        Assert.True(main_menu.cont);
+        Assert.Equal(rs.genopool.length + rs.fresh.length, Game.Find<main_menu>("settings").choseng.length);
+        Assert.NotSame(rs, Game.Find<rootscript>("aroot"));
+    }
+}
