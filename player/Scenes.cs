@@ -119,7 +119,36 @@ public static class Scenes
         browse.FollowCamera = Camera();
     }
 
+    // The stage that no level names: playstage shows library creatures at its actors; a leaf falls
+    // from dropleaves; rotate turns; invertScale and invertScaleRot undo a scaled, turned parent.
     private static void Stage()
     {
+        GameObject root = Make("aroot");
+        root.AddComponent<playstage>().CreatureCare = Care(root);
+        root.AddComponent<GenomeUploader>();
+        root.AddComponent<defaultlibrary>();
+        for (int i = 0; i < 2; i++)
+        {
+            actorprops actor = Make("actor" + i).AddComponent<actorprops>();
+            actor.Index = i;
+            actor.transform.position = new Vector3(40 * i - 20, 0, 0);
+            actor.transform.eulerAngles = new Vector3(0, 90 * i, 0);
+            actor.atarget = Make("atarget" + i).transform;
+            actor.atarget.position = new Vector3(40 * i - 20, 0, 30);
+        }
+        GameObject leaf = Make("leaf");
+        leaf.AddComponent<Rigidbody>();
+        leaf.AddComponent<BoxCollider>();
+        leaf.AddComponent<AudioSource>();
+        leaf.AddComponent<sound>();
+        GameObject drop = Make("dropleaves");
+        drop.transform.position = new Vector3(0, 30, 0);
+        drop.AddComponent<dropleaves>().leaf = Engine.Prefab(leaf.transform);
+        Make("rotate").AddComponent<rotate>();
+        Transform scaled = Make("scaled").transform;
+        Make("invertScale", scaled).AddComponent<invertScale>();
+        Make("invertScaleRot", scaled).AddComponent<invertScaleRot>();
+        scaled.localScale = new Vector3(2, 4, 0.5f);
+        scaled.eulerAngles = new Vector3(10, 20, 30);
     }
 }

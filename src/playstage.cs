@@ -77,6 +77,19 @@ public class playstage : MonoBehaviour
 		rActors = new Array();
 	}
 
+	public virtual void Start()
+	{
+		genopool = GenomeStorage.loadGenome();
+		foreach (actorprops props in FindObjectsOfType(typeof(actorprops)))
+		{
+			if (props.Index < genopool.length)
+			{
+				cspect = props.Index;
+				all = all.Concat(addC(props.transform, props.atarget).limbs);
+			}
+		}
+	}
+
 	
 	public virtual void retarget()
 	{
@@ -200,6 +213,7 @@ public class playstage : MonoBehaviour
 	
 	public virtual void FixedUpdate()
 	{
+		record();
 	}
 
 	public virtual void Main()

@@ -66,6 +66,13 @@ namespace UnityEngine
         }
     }
 
+    // What a collision message hands over; the stand-in itself makes no collisions.
+    public class Collision
+    {
+        public Vector3 relativeVelocity;
+        public Rigidbody rigidbody;
+    }
+
     public class Renderer : Component
     {
         public bool enabled = true;

@@ -62,6 +62,8 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => DestroyImmediate(obj);
 
+        public static Object[] FindObjectsOfType(Type type) => Engine.Objects().SelectMany(g => g.components).Where(type.IsInstanceOfType).ToArray();
+
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target is Component c ? c.gameObject : (GameObject)target;

@@ -127,7 +127,7 @@ namespace UnityEngine
                 Uri uri = new Uri(url);
                 if (!uri.IsFile)
                     throw new IOException("Only file: URLs can be read here");
-                bytes = File.ReadAllBytes(uri.LocalPath);
+                bytes = File.ReadAllBytes(Uri.UnescapeDataString(uri.AbsolutePath));
                 text = Encoding.UTF8.GetString(bytes);
             }
             catch (Exception e)
