@@ -325,6 +325,8 @@ public class creaturecare : MonoBehaviour {
             rL = new rLink();
             rL.input = (float[])((rNeuron)cre.nn.neurons[o.inputn]).outputs;
             rL.output = (float[])((rNeuron)cre.nn.neurons[o.outputn]).inputs;
+            rL.inputi = o.inputi;
+            rL.outputi = o.outputi;
             rL.weight = o.weight;
             rLAr.Add(rL);
         }

@@ -29,6 +29,8 @@ public class BrainTests
         Assert.Equal(1, sensed[5]);
         foreach (rLink k in c.nn.links.Cast<rLink>().Where(k => k.output.Length == 4))
             Assert.Equal(k.input[k.inputi] * k.weight, k.output[k.outputi], 3);
+        for (int i = 0; i < c.genome.links.length; i++)
+            Assert.Equal(((GenomeLink)c.genome.links[i]).outputi, ((rLink)c.nn.links[i]).outputi);
         foreach (Transform limb in c.limbs.Cast<Transform>().Skip(1))
         {
             actuators a = limb.gameObject.GetComponent<actuators>();
