@@ -20,6 +20,9 @@ namespace UnityEngine
         private static bool building;
         private static string pendingLevel;
         private static float fixedTime;
+        // Game time is summed in double, as frames far shorter than a float's step at a few hundred
+        // seconds would otherwise leave Time.time standing still.
+        private static double gameTime;
         private static readonly Stopwatch clock = Stopwatch.StartNew();
         private static double lastFrame;
 
@@ -93,6 +96,7 @@ namespace UnityEngine
             Errors = 0;
             Time.Reset();
             fixedTime = 0;
+            gameTime = 0;
             Input.Clear();
             GUI.Clear();
         }
@@ -236,7 +240,7 @@ namespace UnityEngine
             float delta = Time.captureFramerate > 0 ? 1f / Time.captureFramerate : Math.Min((float)(now - lastFrame), Time.maximumDeltaTime);
             lastFrame = now;
             Time.deltaTime = delta * Time.timeScale;
-            float frameTime = Time.time + Time.deltaTime;
+            double frameTime = gameTime + Time.deltaTime;
             Time.frameCount++;
             foreach (Behaviour b in Behaviours(true).ToList())
                 if (!b.started && b.enabled)
@@ -257,7 +261,8 @@ namespace UnityEngine
                         Send(b, "FixedUpdate");
                 Time.deltaTime = saved;
             }
-            Time.time = frameTime;
+            gameTime = frameTime;
+            Time.time = (float)frameTime;
             foreach (Behaviour b in Behaviours(true).ToList())
                 if (b.started && !b.gameObject.destroyed)
                     Send(b, "Update");
