@@ -1,19 +1,27 @@
 // Starts the game as the player does, with its builders and loop, saved data in a new temporary
 // folder and frames of a fixed length, and carries out the player's commands.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 public static class Game
 {
-    // Puts the scripts' static settings back to their first values, as a new process has them.
+    private static Dictionary<FieldInfo, object> firstValues;
+
+    // Puts the scripts' static settings back to their first values, as a new process has them. A type
+    // initializer runs only once a process, so the values are kept at the first call and put back.
     public static void ResetStatics()
     {
-        foreach (Type type in typeof(main_menu).Assembly.GetTypes())
-            type.TypeInitializer?.Invoke(null, null);
+        firstValues ??= typeof(main_menu).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            .Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
+        foreach (KeyValuePair<FieldInfo, object> first in firstValues)
+            first.Key.SetValue(null, first.Value is System.Array array ? array.Clone() : first.Value);
     }
 
     public static string NewDataFolder()

@@ -32,7 +32,8 @@ public class StartTests
     public void SavedSettingsAreReadBackWhenTheMenuWakes()
     {
         Game.Start("menu");
-        Game.Run("wait 1", "click Tweak training", "wait 1", "set evaluation time 45", "click Enable topological mutations", "wait 1", "click Exit", "wait 1");
+        Game.Run("wait 1", "click Tweak training", "wait 1", "set evaluation time 45", "click Enable topological mutations", "wait 1", "click Back to main menu", "wait 1", "click Exit", "wait 1");
+        Assert.True(Engine.Quitting);
         Game.Start("menu", keepData: true);
         Assert.Equal(45, main_menu.evaltime);
         Assert.False(main_menu.enableTopo);
