@@ -144,8 +144,8 @@ public class TrainingTests
     {
         Train("click " + cell);
         Assert.Equal(type, rs.fitnesstype);
-        Game.Run("wait 7.5");
-        Creature c = (Creature)care.livingAr[0];
+        Game.Run("wait 8");
+        Creature c = care.livingAr.Cast<Creature>().First(l => l.brain.gameObject.GetComponent<selffitness>().evaluate);
         Vector3 toTarget = c.targetpos.position - c.brain.position;
         toTarget.y = 0;
         foreach (Transform limb in c.limbs)
