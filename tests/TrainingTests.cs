@@ -206,7 +206,9 @@ public class TrainingTests
         Assert.True(Engine.Quitting);
         Assert.True(PlayerPrefs.GetInt("ccount") >= 10);
         Assert.True(main_menu.cont);
-        Assert.Equal(rs.genopool.length + rs.fresh.length, Game.Find<main_menu>("settings").choseng.length);
+        Genome[] chosen = Genomes(Game.Find<main_menu>("settings").choseng);
+        Assert.Subset(chosen.ToHashSet(), Genomes(rs.genopool).ToHashSet());
+        Assert.True(chosen.Length > rs.genopool.length);
         Assert.NotSame(rs, Game.Find<rootscript>("aroot"));
     }
 }
