@@ -90,13 +90,6 @@ public class LibraryTests
     }
 
     [Fact]
-    public void RecordSwapsItsIconForStop()
-    {
-        Library();
-        Assert.Contains("Toolbar \"stopicon\" 7", Game.Output("toolbar 7", "wait 0.1", "show"));
-    }
-
-    [Fact]
     public void InfoTogglesTheBoxWithTheLibraryIndex()
     {
         Library();

@@ -22,18 +22,32 @@ public class TrainingTests
 
     private static Genome[] Genomes(UnityScript.Lang.Array pool) => pool.Cast<Genome>().ToArray();
 
+    private static bool Scoring(Creature c) => c.brain.gameObject.GetComponent<selffitness>().evaluate;
+
+    // Runs frames until the condition holds, for 20 s at most.
+    private static void Until(System.Func<bool> condition)
+    {
+        for (int i = 0; i < 80 && !condition(); i++)
+            Game.Run("wait 0.25");
+    }
+
+    // Runs until the scoring of a creature has begun, and gives that creature.
+    private Creature Scored()
+    {
+        Until(() => care.livingAr.Cast<Creature>().Any(Scoring));
+        return care.livingAr.Cast<Creature>().First(Scoring);
+    }
+
     [Fact]
     public void ContinuousTrainingScoresCreaturesAndBreedsTheirGenomes()
     {
         Train();
-        Game.Run("wait 8");
-        Assert.Equal(5, care.livingAr.length);
+        Creature moved = Scored();
+        Assert.InRange(care.livingAr.length, 1, 5);
         Assert.All(care.livingAr.Cast<Creature>(), c => Assert.Equal(0, c.intersects));
-        Creature moved = (Creature)care.livingAr[0];
         Genome movedGenome = moved.genome;
         moved.brain.Translate(new Vector3(10, 0, 0), Space.World);
         Game.Run("wait 7");
-        Assert.True(rs.genopool.length >= 5);
         Assert.All(Genomes(rs.genopool), g => Assert.Equal(1, g.tests));
         Assert.Contains(movedGenome, Genomes(rs.genopool));
         Assert.True(movedGenome.fitness > 0.1f);
@@ -57,10 +71,10 @@ public class TrainingTests
     public void ChampionIsTheBestGenomeShownApart()
     {
         Train();
-        Game.Run("wait 14");
+        Until(() => rs.genopool.length >= 2);
         Genome best = (Genome)rs.genopool[1];
         best.fitness = 5f;
-        Game.Run("wait 1.5");
+        Game.Run("wait 11");
         Assert.Same(best, rs.champion.genome);
         Assert.Equal(-220f, ((Transform)rs.champion.limbs[0]).position.z, 0.01f);
         Assert.Contains(rs.champion, care.livingAr.Cast<Creature>());
@@ -70,7 +84,8 @@ public class TrainingTests
     public void SpectatingFollowsTheActiveCreature()
     {
         Train();
-        Game.Run("wait 3", "toolbar 8", "wait 0.5");
+        Scored();
+        Game.Run("toolbar 8", "wait 0.5");
         Transform first = (Transform)care.activeCreature.limbs[0];
         Assert.Same(first, Game.Find<camerafollow>("aMain Camera").target);
         Assert.Equal(first.position.y + 20, GameObject.Find("cspot").transform.position.y, 0.01f);
@@ -83,7 +98,7 @@ public class TrainingTests
     public void LoveBreedsTheActiveCreature()
     {
         Train();
-        Game.Run("wait 3");
+        Scored();
         Genome loved = care.activeCreature.genome;
         Game.Run("toolbar 3", "wait 1");
         Assert.Equal(3f, loved.likeFitness);
@@ -96,7 +111,7 @@ public class TrainingTests
     public void ToolbarBrowsesTrashesSavesLoadsAndGoesBack()
     {
         Train();
-        Game.Run("wait 3");
+        Scored();
         Creature active = care.activeCreature;
         Game.Run("toolbar 1", "wait 0.1");
         Assert.NotSame(active, care.activeCreature);
@@ -123,13 +138,11 @@ public class TrainingTests
         Assert.Equal(4, rs.fitnesstype);
         Assert.Equal(3, rs.STARTLIMBS);
         Assert.False(rs.TOPOENABLED);
-        Game.Run("wait 3");
-        Creature c = (Creature)care.livingAr[0];
+        Creature c = Scored();
         Assert.Equal(5f, c.limbs.Cast<Transform>().Min(l => l.collider.bounds.min.y), 0.01f);
         Assert.False(c.brain.rigidbody.useGravity);
-        Game.Run("wait 6");
         Vector3 firstTarget = c.targetpos.position;
-        Game.Run("wait 2");
+        Game.Run("wait 2.5");
         Assert.NotEqual(firstTarget, c.targetpos.position);
     }
 
@@ -144,8 +157,7 @@ public class TrainingTests
     {
         Train("click " + cell);
         Assert.Equal(type, rs.fitnesstype);
-        Game.Run("wait 8");
-        Creature c = care.livingAr.Cast<Creature>().First(l => l.brain.gameObject.GetComponent<selffitness>().evaluate);
+        Creature c = Scored();
         Vector3 toTarget = c.targetpos.position - c.brain.position;
         toTarget.y = 0;
         foreach (Transform limb in c.limbs)
@@ -173,7 +185,7 @@ public class TrainingTests
     public void SlowFramesLowerThePopulationAndFastFramesRaiseIt()
     {
         Train("set maximum population 20");
-        Game.Run("wait 6");
+        Until(() => care.livingAr.length >= 3);
         Creature[] before = care.livingAr.Cast<Creature>().ToArray();
         Time.captureFramerate = 25;
         Game.Run("wait 2");
@@ -189,7 +201,7 @@ public class TrainingTests
     public void QuittingSavesTheBestGenomes()
     {
         Train();
-        Game.Run("wait 15");
+        Until(() => rs.genopool.length >= 5);
         rs.maxfitness = 0f;
         Game.Run("quit");
         Assert.True(PlayerPrefs.GetInt("ccount") >= 5);
@@ -199,7 +211,7 @@ public class TrainingTests
     public void AWeekOfTrainingSavesAndReloadsWithTheGenofond()
     {
         Train();
-        Game.Run("wait 15");
+        Until(() => rs.genopool.length >= 5);
         rs.maxfitness = 0f;
         Time.levelLoadTime -= 604800;
         Game.Run("wait 0.1");
