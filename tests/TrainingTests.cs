@@ -108,15 +108,22 @@ public class TrainingTests
     }
 
     [Fact]
-    public void ToolbarBrowsesTrashesSavesLoadsAndGoesBack()
+    public void ToolbarBrowsesTrashesSavesLoadsRecordsAndGoesBack()
     {
         Train();
         Scored();
+        Until(() => care.livingAr.length >= 2);
         Creature active = care.activeCreature;
         Game.Run("toolbar 1", "wait 0.1");
         Assert.NotSame(active, care.activeCreature);
         Game.Run("toolbar 0", "wait 0.1");
         Assert.Same(active, care.activeCreature);
+        Game.Run("toolbar 2", "wait 0.5");
+        Assert.True(rs.spectChampion);
+        Assert.Same(rs.champion, care.activeCreature);
+        Game.Run("toolbar 0", "wait 0.1");
+        Assert.False(rs.spectChampion);
+        active = care.activeCreature;
         Game.Run("toolbar 5", "wait 0.1");
         Assert.Equal(1, PlayerPrefs.GetInt("ccount"));
         Game.Run("toolbar 4", "wait 0.1");
@@ -125,6 +132,8 @@ public class TrainingTests
         Assert.Equal(0, active.limbs.length);
         Game.Run("toolbar 6", "wait 0.05");
         Assert.Contains(Genomes(rs.fresh), g => ((float[])g.ToArray(g)).SequenceEqual(PlayerPrefsX.GetFloatArray("c_0")));
+        Assert.Contains("\"stopicon\" 7", Game.Output("toolbar 7", "wait 0.1", "show"));
+        Assert.True(gui.VideoRecorder.capture);
         Game.Run("toolbar 9", "wait 0.1");
         Assert.Equal("menu", Application.loadedLevelName);
         Assert.Equal(1, Engine.Objects().Count(g => g.name == "settings"));
