@@ -24,10 +24,10 @@ public class TrainingTests
 
     private static bool Scoring(Creature c) => c.brain.gameObject.GetComponent<selffitness>().evaluate;
 
-    // Runs frames until the condition holds, for 20 s at most.
+    // Runs frames until the condition holds, for a minute at most.
     private static void Until(System.Func<bool> condition)
     {
-        for (int i = 0; i < 80 && !condition(); i++)
+        for (int i = 0; i < 240 && !condition(); i++)
             Game.Run("wait 0.25");
     }
 
@@ -62,7 +62,7 @@ public class TrainingTests
     {
         Train("click Generations approach");
         Assert.Contains(GUI.LastPass, c => c.kind == "Box" && c.text == "Creating generation 1");
-        Game.Run("wait 40");
+        Until(() => rs.generations >= 2 && rs.championpool.length >= 1);
         Assert.True(rs.generations >= 2);
         Assert.True(rs.championpool.length >= 1);
     }
@@ -214,6 +214,15 @@ public class TrainingTests
         rs.maxfitness = 0f;
         Game.Run("quit");
         Assert.True(PlayerPrefs.GetInt("ccount") >= 5);
+    }
+
+    [Fact]
+    public void QuittingInTheGenerationsApproachSavesTheBestChampion()
+    {
+        Train("click Generations approach");
+        Until(() => rs.championpool.length >= 1);
+        Assert.Contains("saving from champion pool", Game.Output("quit"));
+        Assert.Equal(1, PlayerPrefs.GetInt("ccount"));
     }
 
     [Fact]
