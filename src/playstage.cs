@@ -82,11 +82,8 @@ public class playstage : MonoBehaviour
 		genopool = GenomeStorage.loadGenome();
 		foreach (actorprops props in FindObjectsOfType(typeof(actorprops)))
 		{
-			if (props.Index < genopool.length)
-			{
-				cspect = props.Index;
-				all = all.Concat(addC(props.transform, props.atarget).limbs);
-			}
+			cspect = props.Index;
+			all = all.Concat(addC(props.transform, props.atarget).limbs);
 		}
 	}
 

@@ -9,7 +9,10 @@ public class BrainTests
     [Fact]
     public void BrainStepCarriesTheSensorsThroughTheLinksToTheJoints()
     {
-        Game.Start("stage");
+        Game.NewDataFolder();
+        GenomeStorage.saveSingle(Game.Body(1));
+        GenomeStorage.saveSingle(Game.Body(1));
+        Game.Start("stage", keepData: true);
         creaturecare care = Game.Find<creaturecare>("aroot");
         Creature c = null;
         do
