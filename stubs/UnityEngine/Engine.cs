@@ -64,12 +64,7 @@ namespace UnityEngine
             }
             Application.loadedLevelName = level;
             Time.levelLoadTime = Time.time;
-            List<GameObject> scene = objects.Where(g => !g.live && !g.prefab).ToList();
-            foreach (GameObject g in scene)
-                g.live = true;
-            foreach (GameObject g in scene)
-                foreach (Component c in g.components.ToList())
-                    Awake(c);
+            Wake(objects.Where(g => !g.live && !g.prefab).ToList());
         }
 
         // Marks an object of the scene being built, and its children, as a prefab: no messages,
@@ -109,7 +104,7 @@ namespace UnityEngine
         internal static void Remove(GameObject g)
         {
             objects.Remove(g);
-            invokes.RemoveAll(i => i.target.gameObject == g || ReferenceEquals(i.target.gameObject, g));
+            invokes.RemoveAll(i => ReferenceEquals(i.target.gameObject, g));
             routines.RemoveAll(r => ReferenceEquals(r.owner.gameObject, g));
         }
 
@@ -121,6 +116,13 @@ namespace UnityEngine
                 return;
             List<GameObject> all = new List<GameObject>();
             Collect(g, all);
+            Wake(all);
+        }
+
+        // Makes the objects live together, then wakes their components, so that each Awake finds
+        // the others.
+        private static void Wake(List<GameObject> all)
+        {
             foreach (GameObject o in all)
                 o.live = true;
             foreach (GameObject o in all)
@@ -144,30 +146,24 @@ namespace UnityEngine
             }
         }
 
-        private static object Send(Behaviour b, string message, params object[] args)
+        // Calls the behaviour's method of that name, if it has one; a coroutine it returns is started.
+        private static void Send(Behaviour b, string message)
         {
-            MethodInfo method = b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, args.Select(a => a.GetType()).ToArray(), null)
-                ?? (args.Length == 0 ? null : b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null));
+            MethodInfo method = b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
             if (method == null)
-                return null;
+                return;
             try
             {
-                return method.Invoke(b, method.GetParameters().Length == 0 ? null : args);
+                if (method.Invoke(b, null) is IEnumerator routine && b is MonoBehaviour mb)
+                    StartCoroutine(mb, routine);
             }
             catch (TargetInvocationException e)
             {
                 LogException(e.InnerException);
             }
-            return null;
         }
 
-        public static void SendMessage(Component c, string message, params object[] args)
-        {
-            if (c is Behaviour b)
-                Send(b, message, args);
-        }
-
-        public static void LogException(Exception e)
+        private static void LogException(Exception e)
         {
             Errors++;
             Console.WriteLine(e.GetType().FullName + ": " + e.Message + Environment.NewLine + e.StackTrace);
@@ -246,9 +242,7 @@ namespace UnityEngine
                 if (!b.started && b.enabled)
                 {
                     b.started = true;
-                    object result = Send(b, "Start");
-                    if (result is IEnumerator routine && b is MonoBehaviour mb)
-                        StartCoroutine(mb, routine);
+                    Send(b, "Start");
                 }
             while (fixedTime + Time.fixedDeltaTime <= frameTime)
             {
@@ -275,7 +269,7 @@ namespace UnityEngine
                 else
                     i.time += Math.Max(i.repeat, 0.0001f);
                 if (!i.target.gameObject.destroyed)
-                    Invoke(i.target, i.method);
+                    Send(i.target, i.method);
             }
             Resume(w => w == null || (w is WWW www && www.isDone));
             GUI.BeginPass();
@@ -290,21 +284,6 @@ namespace UnityEngine
                 string level = pendingLevel;
                 pendingLevel = null;
                 LoadLevelNow(level);
-            }
-        }
-
-        private static void Invoke(MonoBehaviour target, string method)
-        {
-            MethodInfo m = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-            try
-            {
-                object result = m.Invoke(target, null);
-                if (result is IEnumerator routine)
-                    StartCoroutine(target, routine);
-            }
-            catch (TargetInvocationException e)
-            {
-                LogException(e.InnerException);
             }
         }
 

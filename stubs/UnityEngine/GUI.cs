@@ -9,14 +9,8 @@ namespace UnityEngine
 {
     public class GUIContent
     {
-        public string text = string.Empty;
         public Texture image;
         public string tooltip = string.Empty;
-
-        public GUIContent(string text)
-        {
-            this.text = text;
-        }
 
         public GUIContent(Texture image, string tooltip)
         {
@@ -24,7 +18,6 @@ namespace UnityEngine
             this.tooltip = tooltip;
         }
 
-        internal string Shown => image != null ? image.name : text;
     }
 
     public class GUILayoutOption
@@ -127,7 +120,7 @@ namespace UnityEngine
                 toolbar = -1;
             }
             for (int i = 0; i < contents.Length; i++)
-                Add("Toolbar", contents[i].Shown, i + (i == selected ? " selected" : string.Empty));
+                Add("Toolbar", contents[i].image?.name, i + (i == selected ? " selected" : string.Empty));
             return selected;
         }
 
@@ -189,6 +182,5 @@ namespace UnityEngine
 
         public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options) => GUI.Grid(selected, texts);
         public static int SelectionGrid(int selected, Texture[] images, int xCount, params GUILayoutOption[] options) => GUI.Grid(selected, images.Select(i => i?.name).ToArray());
-        public static int SelectionGrid(int selected, GUIContent[] content, int xCount, params GUILayoutOption[] options) => GUI.Grid(selected, content.Select(c => c.Shown).ToArray());
     }
 }

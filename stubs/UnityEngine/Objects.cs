@@ -44,8 +44,6 @@ namespace UnityEngine
             return map[original];
         }
 
-        public static Object Instantiate(Object original) => Instantiate(original, ((original as Component)?.transform ?? ((GameObject)original).transform).position, ((original as Component)?.transform ?? ((GameObject)original).transform).rotation);
-
         public static void DestroyImmediate(Object obj)
         {
             GameObject go = obj is Component c ? c.gameObject : obj as GameObject;
@@ -59,8 +57,6 @@ namespace UnityEngine
                 component.destroyed = true;
             Engine.Remove(go);
         }
-
-        public static void Destroy(Object obj) => DestroyImmediate(obj);
 
         public static Object[] FindObjectsOfType(Type type) => Engine.Objects().SelectMany(g => g.components).Where(type.IsInstanceOfType).ToArray();
 
