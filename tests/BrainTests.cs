@@ -9,10 +9,7 @@ public class BrainTests
     [Fact]
     public void BrainStepCarriesTheSensorsThroughTheLinksToTheJoints()
     {
-        Game.NewDataFolder();
-        GenomeStorage.saveSingle(Game.Body(1));
-        GenomeStorage.saveSingle(Game.Body(1));
-        Game.Start("stage", keepData: true);
+        Game.StartWithLibrary("stage", 1, 1);
         creaturecare care = Game.Find<creaturecare>("aroot");
         Creature c = null;
         do

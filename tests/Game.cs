@@ -66,6 +66,16 @@ public static class Game
         return output.ToString();
     }
 
+    // Starts the level with bodies of these fitnesses saved in a new library; gives its folder.
+    public static string StartWithLibrary(string level, params float[] fitnesses)
+    {
+        string folder = NewDataFolder();
+        foreach (float fitness in fitnesses)
+            GenomeStorage.saveSingle(Body(fitness));
+        Start(level, keepData: true);
+        return folder;
+    }
+
     // A random genome cut down to its body, so that its creature has no limbs that intersect.
     public static Genome Body(float fitness)
     {

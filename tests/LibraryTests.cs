@@ -6,9 +6,7 @@ public class LibraryTests
     // The library with three saved bodies, fitness 0.5, 0.25 and 0.125, the first one shown.
     private static libraryBrowse Library()
     {
-        Game.Start("menu");
-        foreach (float fitness in new[] { 0.5f, 0.25f, 0.125f })
-            GenomeStorage.saveSingle(Game.Body(fitness));
+        Game.StartWithLibrary("menu", 0.5f, 0.25f, 0.125f);
         Game.Run("wait 1", "click Browse library", "wait 1");
         return Game.Find<libraryBrowse>("aroot");
     }

@@ -12,9 +12,7 @@ public class SceneTests
     [Fact]
     public void RecorderWritesOnePngAFrameIntoTheFirstFreeFolder()
     {
-        string data = Game.NewDataFolder();
-        GenomeStorage.saveSingle(Game.Body(1));
-        Game.Start("libraryStage", keepData: true);
+        string data = Game.StartWithLibrary("libraryStage", 1);
         Time.captureFramerate = 50;
         string shown = Game.Output("toolbar 7", "wait 0.2", "show");
         Assert.Equal(25, Time.captureFramerate);
@@ -41,10 +39,7 @@ public class SceneTests
     [Fact]
     public void StageShowsEachActorsCreatureAndLogsTheRecordedSteps()
     {
-        Game.NewDataFolder();
-        GenomeStorage.saveSingle(Game.Body(0.5f));
-        GenomeStorage.saveSingle(Game.Body(0.25f));
-        Game.Start("stage", keepData: true);
+        Game.StartWithLibrary("stage", 0.5f, 0.25f);
         Game.Run("wait 0.2", "mouse", "wait 0.2");
         string[] log = Game.Output("mouse", "wait 0.04").Split('\n');
         GameObject[] bodies = All("body(Clone)");

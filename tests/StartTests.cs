@@ -18,9 +18,7 @@ public class StartTests
     [Fact]
     public void LibraryShowsTheFirstSavedCreature()
     {
-        Game.Start("menu");
-        GenomeStorage.saveSingle(Game.Body(0.5f));
-        GenomeStorage.saveSingle(Game.Body(0.25f));
+        Game.StartWithLibrary("menu", 0.5f, 0.25f);
         Game.Run("wait 1", "click Browse library", "wait 1");
         libraryBrowse browse = Game.Find<libraryBrowse>("aroot");
         Assert.Equal(2, browse.genopool.length);

@@ -179,10 +179,7 @@ public class TrainingTests
     [Fact]
     public void ContinueTrainingBreedsTheSavedGenomes()
     {
-        Game.Start("menu");
-        Genome saved = Game.Body(0.5f);
-        GenomeStorage.saveSingle(Game.Body(0.25f));
-        GenomeStorage.saveSingle(saved);
+        Game.StartWithLibrary("menu", 0.25f, 0.5f);
         Game.Run("wait 0.5", "click Tweak training", "wait 0.5", "click Continue in previous training", "wait 0.5", "click Start", "wait 3");
         rs = Game.Find<rootscript>("aroot");
         care = Game.Find<creaturecare>("aroot");
