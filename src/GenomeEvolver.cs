@@ -650,7 +650,7 @@ public class GenomeEvolver : MonoBehaviour
             if ((UnityEngine.Random.value < prob))
             {
                 GenomeLimb nl = RandomLimb(((Genome)(genome)), limb, 1);
-                nl.parentpos = RandomizeParentPos((limb.Parent.limbtype == 0));
+                nl.parentpos = RandomizeParentPos((limb.limbtype == 0));
                 limb.limbs.push(nl);
             }
 

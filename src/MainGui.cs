@@ -169,7 +169,7 @@ return ;
 				break;
 			
 			case 3:
-				if(CreatureCare.activeCreature!=null){
+				if(CreatureCare.activeCreature.brain!=null){
                         CreatureCare.activeCreature.genome.likeFitness+=3;
                     for (var i = RootScript.genopool.length - 1; i>-1; i--)
 						if (((Genome)RootScript.genopool[i]).fitness > CreatureCare.activeCreature.fitness)
@@ -186,7 +186,7 @@ return ;
 					break;
 				
 			case 4:
-				if(CreatureCare.activeCreature!=null){
+				if(CreatureCare.activeCreature.brain!=null){
                         CreatureCare.activeCreature.genome.likeFitness-=5;
                         for (var i = RootScript.genopool.length - 1; i>-1; i--)						
 						if (RootScript.genopool[i].Equals(CreatureCare.activeCreature.genome))

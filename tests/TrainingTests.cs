@@ -108,6 +108,17 @@ public class TrainingTests
     }
 
     [Fact]
+    public void LoveAndTrashBeforeAnyCreatureIsShownDoNothing()
+    {
+        Game.Start("menu");
+        string output = Game.Output("wait 0.5", "click Start training", "wait 0.02", "toolbar 4", "wait 0.02", "toolbar 3", "wait 5");
+        rs = Game.Find<rootscript>("aroot");
+        care = Game.Find<creaturecare>("aroot");
+        Assert.DoesNotContain("MainGui.OnGUI", output);
+        Assert.DoesNotContain(Genomes(rs.fresh).Concat(care.livingAr.Cast<Creature>().Select(c => c.genome)), g => g.limbs.length == 0 || g.likeFitness != 0);
+    }
+
+    [Fact]
     public void ToolbarBrowsesTrashesSavesLoadsRecordsAndGoesBack()
     {
         Train();
