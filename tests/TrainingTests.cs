@@ -22,6 +22,9 @@ public class TrainingTests
 
     private static Genome[] Genomes(UnityScript.Lang.Array pool) => pool.Cast<Genome>().ToArray();
 
+    // The genomes waiting in fresh and those of the living creatures.
+    private Genome[] Queued() => Genomes(rs.fresh).Concat(care.livingAr.Cast<Creature>().Select(c => c.genome)).ToArray();
+
     private static bool Scoring(Creature c) => c.brain.gameObject.GetComponent<selffitness>().evaluate;
 
     // Runs frames until the condition holds, for a minute at most.
@@ -53,7 +56,7 @@ public class TrainingTests
         Assert.True(movedGenome.fitness > 0.1f);
         Assert.DoesNotContain(moved, care.livingAr.Cast<Creature>());
         Game.Run("wait 20");
-        Assert.Contains(Genomes(rs.fresh).Concat(care.livingAr.Cast<Creature>().Select(c => c.genome)), g => g.mutations + g.crossovers > 0);
+        Assert.Contains(Queued(), g => g.mutations + g.crossovers > 0);
         Assert.True(rs.genopool.length <= 12);
     }
 
@@ -102,7 +105,7 @@ public class TrainingTests
         Genome loved = care.activeCreature.genome;
         Game.Run("toolbar 3", "wait 1");
         Assert.Equal(3f, loved.likeFitness);
-        Genome[] queued = Genomes(rs.fresh).Concat(care.livingAr.Cast<Creature>().Select(c => c.genome)).ToArray();
+        Genome[] queued = Queued();
         Assert.Equal(11, queued.Count(g => g == loved));
         Assert.True(queued.Count(g => g != loved) >= 80);
     }
@@ -115,7 +118,7 @@ public class TrainingTests
         rs = Game.Find<rootscript>("aroot");
         care = Game.Find<creaturecare>("aroot");
         Assert.DoesNotContain("MainGui.OnGUI", output);
-        Assert.DoesNotContain(Genomes(rs.fresh).Concat(care.livingAr.Cast<Creature>().Select(c => c.genome)), g => g.limbs.length == 0 || g.likeFitness != 0);
+        Assert.DoesNotContain(Queued(), g => g.limbs.length == 0 || g.likeFitness != 0);
     }
 
     [Fact]
