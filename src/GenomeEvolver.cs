@@ -33,7 +33,6 @@ public class GenomeEvolver : MonoBehaviour
             topull.ntype = 13;
         }
 
-        topull.ntype = 14;
         topull.inputscount = System.Convert.ToInt32(neurontypes[topull.ntype][1]);
         for (int i = 0; i < topull.inputscount; i += 1)
         {
@@ -193,8 +192,10 @@ public class GenomeEvolver : MonoBehaviour
             if (((flinkslimb.length > 0) &&
                 (foutputsbrain.length > 0)))
             {
+                int before = limb.links.length;
                 GenomeEvolver.NewRandomLinkLimb(genome, flinkslimb, foutputsbrain, limb);
-                ((GenomeLink)(limb.links[(limb.links.length - 1)])).weight = (((UnityEngine.Random.value - 15)) * 30);
+                if (limb.links.length > before)
+                    ((GenomeLink)(limb.links[(limb.links.length - 1)])).weight = (((UnityEngine.Random.value - 0.5f)) * 30);
             }
 
             if (((flinksbrain.length > 0) && (foutputslimb.length > 0)))
@@ -558,6 +559,8 @@ public class GenomeEvolver : MonoBehaviour
                     limb.Parent.limbs.RemoveAt(i);
                     dynamic nl = limb.Parent.limbs.Concat(limb.limbs);
                     limb.Parent.limbs = nl;
+                    foreach (GenomeLimb child in limb.limbs)
+                        child.Parent = limb.Parent;
                 }
             }
         }
@@ -569,7 +572,7 @@ public class GenomeEvolver : MonoBehaviour
         int i = 0;
         dynamic limbs = getLimbsAll(genome);
         prob = prob * 3;
-        for (i = 0; i < (limbs.length - 1); i += 1)
+        for (i = 0; i < limbs.length; i += 1)
         {
             limb = ((GenomeLimb)(limbs[i]));
             if (((UnityEngine.Random.value < (prob * 2)) &&
@@ -809,7 +812,7 @@ public class GenomeEvolver : MonoBehaviour
             cneuron.inputsocc = (new int[(3)]);
         }
 
-        foreach (GenomeLimb limb1 in genome.limbs)
+        foreach (GenomeLimb limb1 in limbs)
         {
             limb = ((GenomeLimb)(limb1));
             limb.inputsocc = (new int[(4)]);
@@ -872,7 +875,7 @@ public class GenomeEvolver : MonoBehaviour
         rlink = ((GenomeLink)(genome.links[genome.links.length - 1]));
         ((GenomeNeuron)(genome.neurons[rlink.outputn])).inputsocc[rlink.outputi] = 0;
         rlink.outputn = (genome.neurons.length - 1);
-        rlink.outputi = UnityEngine.Random.Range(0, nn.inputscount - 1);
+        rlink.outputi = UnityEngine.Random.Range(0, nn.inputscount);
         nn.inputsocc[rlink.outputi] = 1;
         GenomeEvolver.NewRandomLinkBrain(genome, flinks);
         rlink = ((GenomeLink)(genome.links[genome.links.length - 1]));
@@ -1159,7 +1162,7 @@ public class GenomeEvolver : MonoBehaviour
                     (rlimb2.links.length > 0)))
                 {
                     limb.links.Clear();
-                    for (j = 0; j < (rlimb2.links.length - 1); j += 1)
+                    for (j = 0; j < rlimb2.links.length; j += 1)
                     {
                         if ((rlimb2.links[j].outputdomain == 1))
                         {
@@ -1180,6 +1183,11 @@ public class GenomeEvolver : MonoBehaviour
     {
         dynamic limbs1 = getLimbsAll(genome1);
         dynamic limbs2 = getLimbsAll(genome2);
+        if ((limbs2.length < 2))
+        {
+            return;
+        }
+
         float spot = Mathf.Round(UnityEngine.Random.Range(0, limbs1.length));
         float spot2 = Mathf.Round(UnityEngine.Random.Range(1, limbs2.length));
         dynamic slimb1 = limbs1[((int)(spot))];
@@ -1481,6 +1489,8 @@ public class GenomeEvolver : MonoBehaviour
                             {
                                     slim.limbs.RemoveAt(Mathf.Max(i, j));
                                     condition = false;
+                                    if (i > j)
+                                        j = -1;
                                     if ((slim.limbs.length == 1))
                                     {
                                         i = -1;
@@ -1582,7 +1592,7 @@ public class GenomeEvolver : MonoBehaviour
             nl.parentpos = GenomeEvolver.RandomizeParentPos((rl.limbtype == 0));
             if (limb_parts == 0)
             {
-                gemit = UnityEngine.Random.Range(0, 1);
+                gemit = UnityEngine.Random.Range(0, 2);
             }
 
             else

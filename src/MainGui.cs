@@ -162,7 +162,7 @@ return ;
                 break;
 
             case 2:
-                if (RootScript.champion.brain == null)
+                if (RootScript.champion == null || RootScript.champion.brain == null)
                     RootScript.champion = (Creature)CreatureCare.livingAr[CreatureCare.livingAr.length - 1];
                 RootScript.spectChampion = true;
                 newActive((Creature)RootScript.champion);

@@ -21,15 +21,15 @@ public virtual  void  Start(){
 	scale.z =z;
 	transform.localScale = scale;
 
-	x = transform.eulerAngles.x* (1/this.transform.parent.eulerAngles.x);
+	x = transform.eulerAngles.x- this.transform.parent.eulerAngles.x;
 	Vector3 angles = transform.eulerAngles;
 	angles.x=x;
 	transform.eulerAngles = angles;
-	y = transform.eulerAngles.y*(1/this.transform.parent.eulerAngles.y);
+	y = transform.eulerAngles.y-this.transform.parent.eulerAngles.y;
 	angles = transform.eulerAngles;
 	angles.y =y;
 	transform.eulerAngles = angles;
-	z = transform.eulerAngles.z* (1/this.transform.parent.eulerAngles.z);
+	z = transform.eulerAngles.z- this.transform.parent.eulerAngles.z;
 	angles = transform.eulerAngles;
 	angles.z=z;
 	transform.eulerAngles = angles;

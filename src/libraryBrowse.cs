@@ -85,7 +85,7 @@ public class libraryBrowse : MonoBehaviour
         tool = (int)GUI.Toolbar(new Rect(0, 0, Screen.width, size), tool, Array.ConvertAll(toolbarContent, item => (GUIContent)item));
         if (!(string.IsNullOrEmpty(GUI.tooltip)))
             GUI.Box(new Rect(10, Screen.width/10 + 5, (GUI.tooltip.Length * 8), 25), GUI.tooltip);
-		if(chosen[cspect])
+		if(cspect < chosen.Length && chosen[cspect])
 			GUI.DrawTexture(new Rect(Screen.width-10-size, Screen.height-10-size, size,size), checkicon, ScaleMode.ScaleToFit, true, 1);
         switch (tool) {
         case -1:
@@ -135,7 +135,8 @@ public class libraryBrowse : MonoBehaviour
 						cspect=cspect-1;
 						if (cspect < 0)
                         cspect = genopool.length-1;	
-						addC();
+						if (genopool.length > 0)
+							addC();
 				}break ;
 				
 			

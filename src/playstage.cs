@@ -103,7 +103,7 @@ public class playstage : MonoBehaviour
 			{
 				cspect = 0;
 			}
-			c = addC(a, atarget);
+			return addC(a, atarget);
 		}
 		c.show = 1;
 		activeCreature = c;

@@ -178,7 +178,7 @@ public class rootscript : MonoBehaviour {
             yield return null;
             yield return null;
             arr = ((object[])(fitnesslimits(pool).ToBuiltin(typeof(object))));
-            pool.RemoveAt(arr[4]);
+            pool.RemoveAt((int)arr[4]);
         }
     }
     
@@ -254,11 +254,14 @@ public class rootscript : MonoBehaviour {
                         else
                         {
                             Array l = GenomeStorage.loadGenome();
-                            object k1 = l[(l.length - 1)];
-                            object k2 = l[(l.length - 2)];
-                            Array k = new Array(k1, k2);
-                            fresh.Add(l[(l.length - 1)]);
-                            StartCoroutine(GenomeEvolver.newOffsprings(k, fresh, 0f, TOPOENABLED));
+                            if (l.length > 0)
+                            {
+                                object k1 = l[(l.length - 1)];
+                                object k2 = l[Mathf.Max(0, (l.length - 2))];
+                                Array k = new Array(k1, k2);
+                                fresh.Add(l[(l.length - 1)]);
+                                StartCoroutine(GenomeEvolver.newOffsprings(k, fresh, 0f, TOPOENABLED));
+                            }
                             StartCoroutine(newGenes());
                         }
                     }
@@ -283,11 +286,11 @@ public class rootscript : MonoBehaviour {
             Array r = fitnesslimits(genopool);
             maxfitness = ((float)(r[1]));
             minfitness = ((float)(r[0]));
-            if (!(((Random.value <= 0.33f)) || (generations <= 1)))
+            if (!(((Random.value <= 0.33f)) || (generations <= 1) || (championpool.length == 0)))
             {
-                genopool.Add(championpool[Random.Range(0, (championpool.length - 1))]);
-                genopool.Add(championpool[Random.Range(0, (championpool.length - 1))]);
-                genopool.Add(championpool[Random.Range(0, (championpool.length - 1))]);
+                genopool.Add(championpool[Random.Range(0, championpool.length)]);
+                genopool.Add(championpool[Random.Range(0, championpool.length)]);
+                genopool.Add(championpool[Random.Range(0, championpool.length)]);
             }
             if ((((float)(r[1])) > 0))
                 championpool.Add(r[3]);
@@ -314,8 +317,10 @@ public class rootscript : MonoBehaviour {
                     else
                     {
                         Array ff = GenomeStorage.loadGenome();
-                        for (i = 0; i<(generationsize / ff.length); i++)
+                        for (i = 0; (ff.length > 0) && (fresh.length < generationsize); i++)
                             fresh = fresh.Concat(ff, new object[0]);
+                        if (ff.length == 0)
+                            StartCoroutine(newGenes());
                     }
                 }
             }

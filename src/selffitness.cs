@@ -161,7 +161,7 @@ public class selffitness : UnityEngine.MonoBehaviour
 			}
 		}
 		// Chooses which row of targetOrderArray this trial follows.
-		targetOrder = UnityEngine.Random.Range(0, 11);
+		targetOrder = UnityEngine.Random.Range(0, 12);
 	}
 
 	/// <summary>
@@ -286,6 +286,9 @@ public class selffitness : UnityEngine.MonoBehaviour
 				heightFitness = heightFitnessAccum / (float)evalsteps;
 				maxHeightFitness = Mathf.Max(maxHeightFitness, (float)RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", ((UnityEngine.Component)this).transform.position.y, RuntimeServices.InvokeBinaryOperator("op_Division", UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(Subject.limbs[0], "localScale"), "y"), 2f))));
 				maxHeightDifference = Mathf.Max(maxHeightDifference, ((UnityEngine.Component)this).transform.position.y - startpos.y);
+				// Turns the mean of the steps before back into their sum, so that the division
+				// below gives the mean over all steps and limbs.
+				noTouchGroundFitness *= checked((evalsteps - 1) * sensInputs.length);
 				num = 0;
 				while (num < sensInputs.length)
 				{
@@ -394,6 +397,7 @@ public class selffitness : UnityEngine.MonoBehaviour
 				if (!(((UnityEngine.Component)this).transform.position.y >= 0))
 				{
 					cc.killCreature(Subject);
+					return;
 				}
 				// Trial over. A genome tested more than once keeps its lowest score, so its worst
 				// run decides.
@@ -445,7 +449,7 @@ public class selffitness : UnityEngine.MonoBehaviour
 							}
 						}
 					}
-					if (rootscript.genapproach)
+					if (rootscript.genapproach && !(Subject.genome.fitness <= rs.minfitness * 0.65f))
 					{
 						rs.genopool.Add(Subject.genome);
 					}

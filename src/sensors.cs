@@ -130,7 +130,7 @@ public class sensors : UnityEngine.MonoBehaviour
 		while (enumerator.MoveNext())
 		{
 			object current = enumerator.Current;
-			avel += ((UnityEngine.Component)((UnityEngine.Component)this).transform).rigidbody.angularVelocity;
+			avel += ((Transform)current).rigidbody.angularVelocity;
 		}
 		avel /= (float)Subject.limbs.length;
 	}

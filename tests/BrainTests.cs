@@ -16,7 +16,11 @@ public class BrainTests
         {
             if (c != null)
                 care.killCreature(c);
-            c = care.addCreature(Vector3.zero, Quaternion.identity, GenomeEvolver.generateGenome(1, 1, 0), 1000);
+            Genome genome = GenomeEvolver.generateGenome(1, 1, 0);
+            // A brain of sigmoid neurons settles, so that the links and joints reach steady values.
+            foreach (GenomeNeuron n in genome.neurons)
+                n.ntype = 14;
+            c = care.addCreature(Vector3.zero, Quaternion.identity, genome, 1000);
         }
         while (c.limbs.length < 2 || !c.nn.links.Cast<rLink>().Any(k => k.output.Length == 4));
         c.show = 1;
@@ -39,6 +43,10 @@ public class BrainTests
             Quaternion eased = Quaternion.Euler(Ease(a.inputs[0], low + margin, high - margin, low + 5 <= high, (low + high) / 2), Ease(a.inputs[1], -y, y, y >= 3.325f, 0), Ease(a.inputs[2], -z, z, z >= 3.325f, 0));
             Assert.True(eased == j.targetRotation, eased.eulerAngles + " != " + j.targetRotation.eulerAngles);
         }
+        for (int i = 0; i < c.limbs.length; i++)
+            ((Transform)c.limbs[i]).rigidbody.angularVelocity = new Vector3(i, 0, 0);
+        Game.Run("wait 0.02");
+        Assert.Equal((c.limbs.length - 1) / 2f, body.gameObject.GetComponent<sensors>().avel.x, 3);
         Assert.Equal(0, Engine.Errors);
     }
 

@@ -85,6 +85,16 @@ public static class Game
         return genome;
     }
 
+    // A body with two default limbs in one place, so that its creature intersects itself and gets no limbs.
+    public static Genome Crowded(float fitness)
+    {
+        Genome genome = Body(fitness);
+        GenomeLimb root = (GenomeLimb)genome.limbs[0];
+        root.limbs.Add(new GenomeLimb { Parent = root });
+        root.limbs.Add(new GenomeLimb { Parent = root });
+        return genome;
+    }
+
     public static T Find<T>(string name) where T : Component => (T)GameObject.Find(name).GetComponent(typeof(T));
 
     public static int Count(string name) => Engine.Objects().Count(g => g.name == name);

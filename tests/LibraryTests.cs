@@ -70,6 +70,19 @@ public class LibraryTests
     }
 
     [Fact]
+    public void TrashingTheLastCreatureLeavesAnEmptyLibraryThatStillGoesBack()
+    {
+        Game.StartWithLibrary("menu", 0.5f);
+        Game.Run("wait 1", "click Browse library", "wait 1", "toolbar 4", "wait 0.1", "toolbar 5", "wait 0.1");
+        Assert.Equal(0, Game.Find<libraryBrowse>("aroot").genopool.length);
+        Assert.Equal(0, Game.Count("body(Clone)"));
+        Assert.Empty(Stored());
+        Game.Run("toolbar 9", "wait 0.1", "click Browse library", "wait 1", "toolbar 9", "wait 0.1");
+        Assert.Equal("menu", Application.loadedLevelName);
+        Assert.Equal(0, Engine.Errors);
+    }
+
+    [Fact]
     public void SaveChangesWritesTheLibraryBack()
     {
         Library();

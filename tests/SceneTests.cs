@@ -54,6 +54,19 @@ public class SceneTests
     }
 
     [Fact]
+    public void StageSkipsAGenomeWithoutLimbsAndTurnsTheNextOnce()
+    {
+        Game.NewDataFolder();
+        GenomeStorage.saveGenome(new UnityScript.Lang.Array(Game.Body(0.5f), Game.Crowded(0), Game.Body(0.25f)));
+        Game.Start("stage", keepData: true);
+        Game.Run("wait 0.1");
+        GameObject[] bodies = All("body(Clone)");
+        Assert.Equal(2, bodies.Length);
+        Assert.Equal(90f, bodies[1].transform.eulerAngles.y, 3);
+        Assert.Equal(2, Game.Find<playstage>("aroot").genopool.length);
+    }
+
+    [Fact]
     public void LeavesDropEverySecondWithARandomScaleAndMatchingMass()
     {
         Game.Start("stage");
@@ -95,6 +108,7 @@ public class SceneTests
         Assert.Equal(0.04f * Time.frameCount, Game.Find<Transform>("rotate").eulerAngles.y, 3);
         Near(new Vector3(0.5f, 0.25f, 2), Game.Find<Transform>("invertScale").localScale);
         Near(new Vector3(0.5f, 0.25f, 2), Game.Find<Transform>("invertScaleRot").localScale);
+        Assert.True(Game.Find<Transform>("invertScaleRot").rotation == Quaternion.identity);
     }
 
     [Fact]

@@ -58,6 +58,11 @@ public class TrainingTests
         Game.Run("wait 20");
         Assert.Contains(Queued(), g => g.mutations + g.crossovers > 0);
         Assert.True(rs.genopool.length <= 12);
+        for (int i = 1; i <= 12; i++)
+            rs.genopool.Add(Game.Body(-i));
+        Game.Run("wait 0.5");
+        Assert.DoesNotContain(Genomes(rs.genopool), g => g.fitness == -12);
+        Assert.Equal(0, Engine.Errors);
     }
 
     [Fact]
@@ -71,6 +76,18 @@ public class TrainingTests
     }
 
     [Fact]
+    public void GenerationsApproachBreedsOnlyFromGenomesAboveTheThreshold()
+    {
+        Train("click Generations approach");
+        Until(() => rs.generations >= 1);
+        Creature c = Scored();
+        rs.minfitness = 1000f;
+        Until(() => c.limbs.length == 0);
+        Assert.Equal(1, c.genome.tests);
+        Assert.DoesNotContain(c.genome, Genomes(rs.genopool));
+    }
+
+    [Fact]
     public void ChampionIsTheBestGenomeShownApart()
     {
         Train();
@@ -81,6 +98,31 @@ public class TrainingTests
         Assert.Same(best, rs.champion.genome);
         Assert.Equal(-220f, ((Transform)rs.champion.limbs[0]).position.z, 0.01f);
         Assert.Contains(rs.champion, care.livingAr.Cast<Creature>());
+    }
+
+    [Fact]
+    public void OffGroundScoreIsTheMeanOverStepsAndLimbs()
+    {
+        Train();
+        selffitness fit = Scored().brain.gameObject.GetComponent<selffitness>();
+        Game.Run("wait 2");
+        // The stand-in makes no contacts, so each limb is off the ground at each step.
+        Assert.Equal(1f, (float)typeof(selffitness).GetField("noTouchGroundFitness", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(fit), 3);
+    }
+
+    [Fact]
+    public void CrownWhenTheChampionCouldNotBeShownShowsALivingCreature()
+    {
+        Train();
+        Scored();
+        rs.genopool.Add(Game.Crowded(5f));
+        rs.genopool.Add(Game.Body(1f));
+        rs.presentChampion();
+        Assert.Null(rs.champion);
+        Game.Run("toolbar 2", "wait 0.5");
+        Assert.Contains(rs.champion, care.livingAr.Cast<Creature>());
+        Assert.Same(rs.champion, care.activeCreature);
+        Assert.Equal(0, Engine.Errors);
     }
 
     [Fact]
@@ -190,15 +232,39 @@ public class TrainingTests
         Assert.True(c.genome.fitness > 0.001f);
     }
 
-    [Fact]
-    public void ContinueTrainingBreedsTheSavedGenomes()
+    // Continues the training, with a genofond of 10, from a library of bodies of these fitnesses.
+    private void Continue(float[] library, params string[] tweaks)
     {
-        Game.StartWithLibrary("menu", 0.25f, 0.5f);
-        Game.Run("wait 0.5", "click Tweak training", "wait 0.5", "click Continue in previous training", "wait 0.5", "click Start", "wait 3");
+        Game.StartWithLibrary("menu", library);
+        Game.Run("wait 0.5", "click Tweak training", "wait 0.5", "set genofond size 10", "click Continue in previous training");
+        Game.Run(tweaks);
+        Game.Run("wait 0.5", "click Start", "wait 3");
         rs = Game.Find<rootscript>("aroot");
         care = Game.Find<creaturecare>("aroot");
+    }
+
+    [Theory]
+    [InlineData(2)]
+    [InlineData(1)]
+    [InlineData(0)]
+    public void ContinueTrainingBreedsTheSavedGenomes(int saved)
+    {
+        Continue(new[] { 0.25f, 0.5f }.TakeLast(saved).ToArray());
         Assert.True(rs.cont);
-        Assert.Contains(care.livingAr.Cast<Creature>(), c => c.genome.fitness == 0.5f && c.genome.tests == 0 && ((GenomeLimb)c.genome.limbs[0]).limbs.length == 0);
+        Assert.NotEmpty(Queued());
+        Assert.Equal(saved > 0, care.livingAr.Cast<Creature>().Any(c => c.genome.fitness == 0.5f && c.genome.tests == 0 && ((GenomeLimb)c.genome.limbs[0]).limbs.length == 0));
+        Assert.Equal(0, Engine.Errors);
+    }
+
+    [Theory]
+    [InlineData(0)]
+    [InlineData(12)]
+    public void ContinuingInGenerationsFillsTheFirstGenerationFromAnyLibrary(int saved)
+    {
+        Continue(Enumerable.Repeat(0.5f, saved).ToArray(), "click Generations approach");
+        Until(() => rs.generations >= 1);
+        Assert.Equal(1, rs.generations);
+        Assert.Equal(0, Engine.Errors);
     }
 
     [Fact]

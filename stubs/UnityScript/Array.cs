@@ -64,12 +64,6 @@ namespace UnityScript.Lang
             return first;
         }
 
-        // Also takes an index typed object, as in a dynamic call pool.RemoveAt(arr[4]).
-        public void RemoveAt(object index)
-        {
-            base.RemoveAt(Convert.ToInt32(index, CultureInfo.InvariantCulture));
-        }
-
         public Array Concat(ICollection items, params object[] more)
         {
             Array result = new Array();
