@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 
@@ -9,19 +10,19 @@ public class rNeuron
 	public float[] inputs;
 	public float[] outputs;
 	public UnityScript.Lang.Array memory;
-	public RuntimeOperation[] functions;
+	public Action[] functions;
 	public rNeuron() {
 		ntype = 3;
 		inputs = new float[3];
 		outputs = new float[1];
 		memory = new UnityScript.Lang.Array();
-		functions = new RuntimeOperation[] {
-			new RuntimeOperation(Add), new RuntimeOperation(Multiply), new RuntimeOperation(Divide),
-			new RuntimeOperation(IsBelowSum), new RuntimeOperation(IsAbove), new RuntimeOperation(Sign),
-			new RuntimeOperation(Max), new RuntimeOperation(Min), new RuntimeOperation(AbsoluteValue),
-			new RuntimeOperation(Average3), new RuntimeOperation(Sin), new RuntimeOperation(Cos),
-			new RuntimeOperation(Atan), new RuntimeOperation(Sigmoid), new RuntimeOperation(SteepSigmoid),
-			new RuntimeOperation(Delay), new RuntimeOperation(SineOscillator), new RuntimeOperation(PingPongWave)
+		functions = new Action[] {
+			Add, Multiply, Divide,
+			IsBelowSum, IsAbove, Sign,
+			Max, Min, AbsoluteValue,
+			Average3, Sin, Cos,
+			Atan, Sigmoid, SteepSigmoid,
+			Delay, SineOscillator, PingPongWave
 		};
 	}
 	
