@@ -83,7 +83,7 @@ public class main_menu : MonoBehaviour
 	{
 		menucontext = "start";
 		choseng = new Array();
-		fitnessTypes = (new string[6]
+		fitnessTypes = new string[6]
 		{
 			"Speed",
 			"Height",
@@ -91,13 +91,13 @@ public class main_menu : MonoBehaviour
 			"Walking",
 			"Searching",
 			"Complex search"
-		});
-		environmentTypes = (new string[2]
+		};
+		environmentTypes = new string[2]
 		{
 			"Ground",
 			"Water"
-		});
-		skins = (new object[0]);
+		};
+		skins = new object[0];
 	}
 
 	
@@ -125,14 +125,14 @@ public class main_menu : MonoBehaviour
 	[Boo.Lang.DuckTyped]
 	public virtual object mySlider(object prop, object low, object high, object str)
 	{
-		GUILayout.BeginHorizontal((GUILayoutOption[])(new GUILayoutOption[0]));
-		UnityRuntimeServices.Invoke((object)typeof(GUILayout), "Label", new object[2]
+		GUILayout.BeginHorizontal();
+		UnityRuntimeServices.Invoke(typeof(GUILayout), "Label", new object[2]
 		{
 			str,
 			GUILayout.ExpandWidth(false)
 		}, typeof(MonoBehaviour));
-		prop = GUILayout.HorizontalSlider(Boo.Lang.Runtime.RuntimeServices.UnboxSingle(prop), Boo.Lang.Runtime.RuntimeServices.UnboxSingle(low), Boo.Lang.Runtime.RuntimeServices.UnboxSingle(high), (GUILayoutOption[])(new GUILayoutOption[0]));
-		GUILayout.Label(prop.ToString(), (GUILayoutOption[])(new GUILayoutOption[1] { GUILayout.ExpandWidth(false) }));
+		prop = GUILayout.HorizontalSlider(Boo.Lang.Runtime.RuntimeServices.UnboxSingle(prop), Boo.Lang.Runtime.RuntimeServices.UnboxSingle(low), Boo.Lang.Runtime.RuntimeServices.UnboxSingle(high));
+		GUILayout.Label(prop.ToString(), GUILayout.ExpandWidth(false));
 		GUILayout.EndHorizontal();
 		return prop;
 	}
@@ -140,16 +140,16 @@ public class main_menu : MonoBehaviour
 	
 	public virtual void saveSettings()
 	{
-		PlayerPrefs.SetInt("topo", BoolToInt((object)enableTopo));
+		PlayerPrefs.SetInt("topo", BoolToInt(enableTopo));
 		PlayerPrefs.SetInt("gene", enableGenerations);
 		PlayerPrefs.SetInt("gsize", genopoolsize);
 		PlayerPrefs.SetInt("evaltime", evaltime);
 		PlayerPrefs.SetInt("maxpop", maxpopulationtotal);
-		PlayerPrefs.SetInt("dlegs", BoolToInt((object)defineLegs));
+		PlayerPrefs.SetInt("dlegs", BoolToInt(defineLegs));
 		PlayerPrefs.SetInt("legs", legs);
 		PlayerPrefs.SetInt("legParts", legParts);
 		PlayerPrefs.SetInt("fitnessType", fitnessType);
-		PlayerPrefs.SetInt("cont", BoolToInt((object)cont));
+		PlayerPrefs.SetInt("cont", BoolToInt(cont));
 		PlayerPrefs.SetInt("skin", activeSkin);
 		PlayerPrefs.SetInt("envir", environment);
 	}
@@ -164,31 +164,29 @@ public class main_menu : MonoBehaviour
 	
 	public virtual int BoolToInt(object @bool)
 	{
-		int result = ((!Boo.Lang.Runtime.RuntimeServices.ToBool(@bool)) ? 0 : 1);
-		return result;
+		return Boo.Lang.Runtime.RuntimeServices.ToBool(@bool) ? 1 : 0;
 	}
 
 	
 	public virtual bool IntToBool(object i)
 	{
-		bool result = ((!Boo.Lang.Runtime.RuntimeServices.EqualityOperator(i, 1)) ? false : true);
-		return result;
+		return Boo.Lang.Runtime.RuntimeServices.EqualityOperator(i, 1);
 	}
 
 	
 	public virtual void trainingMenu()
 	{
-		PanelWidth = Mathf.Min(checked(Screen.width - 80), 500);
-		GUILayout.BeginArea(new Rect(checked((float)(Screen.width / 2 - PanelWidth / 2)), 40f, checked((float)PanelWidth), checked((float)(Screen.height - 80))));
-		scrollPosition1 = GUILayout.BeginScrollView(scrollPosition1, (GUILayoutOption[])(new GUILayoutOption[2]
+		PanelWidth = Mathf.Min(Screen.width - 80, 500);
+		GUILayout.BeginArea(new Rect(Screen.width / 2 - PanelWidth / 2, 40f, PanelWidth, Screen.height - 80));
+		scrollPosition1 = GUILayout.BeginScrollView(scrollPosition1, new GUILayoutOption[2]
 		{
-			GUILayout.Width(checked((float)PanelWidth)),
-			GUILayout.Height(checked((float)(Screen.height - 120)))
-		}));
-		GUILayout.Label("environment :", (GUILayoutOption[])(new GUILayoutOption[0]));
-		int num = environment;
-		environment = GUILayout.SelectionGrid(environment, environmentTypes, 2, (GUILayoutOption[])(new GUILayoutOption[0]));
-		if (environment != num)
+			GUILayout.Width(PanelWidth),
+			GUILayout.Height(Screen.height - 120)
+		});
+		GUILayout.Label("environment :");
+		int oldEnvironment = environment;
+		environment = GUILayout.SelectionGrid(environment, environmentTypes, 2);
+		if (environment != oldEnvironment)
 		{
 			if (environment == 0)
 			{
@@ -209,30 +207,30 @@ public class main_menu : MonoBehaviour
 			else
 			{
 				fitnessType = Mathf.Min(fitnessType, 1);
-				fitnessTypes = (new string[2] { "Speed", "Searching" });
+				fitnessTypes = new string[2] { "Speed", "Searching" };
 			}
 		}
-		cont = GUILayout.Toggle(cont, "Continue in previous training", (GUILayoutOption[])(new GUILayoutOption[0]));
-		enableTopo = GUILayout.Toggle(enableTopo, "Enable topological mutations", (GUILayoutOption[])(new GUILayoutOption[0]));
-		enableGenerations = GUILayout.SelectionGrid(enableGenerations, new string[2] { "Continuous approach", "Generations approach" }, 2, (GUILayoutOption[])(new GUILayoutOption[0]));
+		cont = GUILayout.Toggle(cont, "Continue in previous training");
+		enableTopo = GUILayout.Toggle(enableTopo, "Enable topological mutations");
+		enableGenerations = GUILayout.SelectionGrid(enableGenerations, new string[2] { "Continuous approach", "Generations approach" }, 2);
 		genopoolsize = Boo.Lang.Runtime.RuntimeServices.UnboxInt32(mySlider(genopoolsize, 5, 600, "genofond size"));
 		evaltime = Boo.Lang.Runtime.RuntimeServices.UnboxInt32(mySlider(evaltime, 5, 120, "evaluation time"));
 		maxpopulationtotal = Boo.Lang.Runtime.RuntimeServices.UnboxInt32(mySlider(maxpopulationtotal, 3, 196, "maximum population"));
-		defineLegs = GUILayout.Toggle(defineLegs, "Define initial limbs", (GUILayoutOption[])(new GUILayoutOption[0]));
+		defineLegs = GUILayout.Toggle(defineLegs, "Define initial limbs");
 		GUI.enabled = defineLegs;
 		legs = Boo.Lang.Runtime.RuntimeServices.UnboxInt32(mySlider(legs, 1, 6, "Limbs"));
 		legParts = Boo.Lang.Runtime.RuntimeServices.UnboxInt32(mySlider(legParts, 1, 6, "Limb parts"));
 		GUI.enabled = true;
-		GUILayout.Label("type of training function (fitness function):", (GUILayoutOption[])(new GUILayoutOption[0]));
-		fitnessType = GUILayout.SelectionGrid(fitnessType, fitnessTypes, 3, (GUILayoutOption[])(new GUILayoutOption[0]));
+		GUILayout.Label("type of training function (fitness function):");
+		fitnessType = GUILayout.SelectionGrid(fitnessType, fitnessTypes, 3);
 		GUILayout.EndScrollView();
 		GUILayout.FlexibleSpace();
-		GUILayout.BeginHorizontal((GUILayoutOption[])(new GUILayoutOption[0]));
-		if (GUILayout.Button("Start", (GUILayoutOption[])(new GUILayoutOption[0])))
+		GUILayout.BeginHorizontal();
+		if (GUILayout.Button("Start"))
 		{
 			startTraining();
 		}
-		if (GUILayout.Button("Back to main menu", (GUILayoutOption[])(new GUILayoutOption[0])))
+		if (GUILayout.Button("Back to main menu"))
 		{
 			menucontext = "start";
 		}
@@ -243,105 +241,105 @@ public class main_menu : MonoBehaviour
 	
 	public virtual void helpMenu()
 	{
-		PanelWidth = Mathf.Min(checked(Screen.width - 80), 500);
-		GUILayout.BeginArea(new Rect(checked((float)(Screen.width / 2 - PanelWidth / 2)), 40f, checked((float)PanelWidth), checked((float)(Screen.height - 80))));
-		scrollPosition = GUILayout.BeginScrollView(scrollPosition, (GUILayoutOption[])(new GUILayoutOption[2]
+		PanelWidth = Mathf.Min(Screen.width - 80, 500);
+		GUILayout.BeginArea(new Rect(Screen.width / 2 - PanelWidth / 2, 40f, PanelWidth, Screen.height - 80));
+		scrollPosition = GUILayout.BeginScrollView(scrollPosition, new GUILayoutOption[2]
 		{
-			GUILayout.MaxWidth(checked((float)PanelWidth)),
-			GUILayout.Height(checked((float)(Screen.height - 120)))
-		}));
-		GUILayout.Label("\"Them\"\n\tis a simulation of evolution. Many creatures are created, tested for their properties and then further crossed or mutated. The \"creatures\" are driven by simple neural networks and consist of several physical parts. Depending on which evolution function you choose, you can develop different creatures, and spectate endlessly what comes out, since the result is never the same. ", (GUILayoutOption[])(new GUILayoutOption[0]));
-		GUILayout.Label("You can simply start an evolution by pressing the start button. It is pre-set to develop creatures which focus on speed. You can also play with the parameters to tweak the evolution for more interesting results. To see the saved results of the evolution, go to the library. ", (GUILayoutOption[])(new GUILayoutOption[0]));
-		GUILayout.BeginHorizontal((GUILayoutOption[])(new GUILayoutOption[0]));
-		GUILayout.Label(larrowicon, (GUILayoutOption[])(new GUILayoutOption[2]
-		{
-			GUILayout.Height(64f),
-			GUILayout.Width(64f)
-		}));
-		GUILayout.Label(rarrowicon, (GUILayoutOption[])(new GUILayoutOption[2]
+			GUILayout.MaxWidth(PanelWidth),
+			GUILayout.Height(Screen.height - 120)
+		});
+		GUILayout.Label("\"Them\"\n\tis a simulation of evolution. Many creatures are created, tested for their properties and then further crossed or mutated. The \"creatures\" are driven by simple neural networks and consist of several physical parts. Depending on which evolution function you choose, you can develop different creatures, and spectate endlessly what comes out, since the result is never the same. ");
+		GUILayout.Label("You can simply start an evolution by pressing the start button. It is pre-set to develop creatures which focus on speed. You can also play with the parameters to tweak the evolution for more interesting results. To see the saved results of the evolution, go to the library. ");
+		GUILayout.BeginHorizontal();
+		GUILayout.Label(larrowicon, new GUILayoutOption[2]
 		{
 			GUILayout.Height(64f),
 			GUILayout.Width(64f)
-		}));
-		GUILayout.Label("Arrows allow you to browse the creatures in the evolution", (GUILayoutOption[])(new GUILayoutOption[0]));
+		});
+		GUILayout.Label(rarrowicon, new GUILayoutOption[2]
+		{
+			GUILayout.Height(64f),
+			GUILayout.Width(64f)
+		});
+		GUILayout.Label("Arrows allow you to browse the creatures in the evolution");
 		GUILayout.EndHorizontal();
-		GUILayout.BeginHorizontal((GUILayoutOption[])(new GUILayoutOption[0]));
-		GUILayout.Label(crownicon, (GUILayoutOption[])(new GUILayoutOption[2]
+		GUILayout.BeginHorizontal();
+		GUILayout.Label(crownicon, new GUILayoutOption[2]
 		{
 			GUILayout.Height(64f),
 			GUILayout.Width(64f)
-		}));
-		GUILayout.Label("Shows the best creature evolved so far, the champion. If there is no best creature currently alive, it just shows a random creature from the crowd.", (GUILayoutOption[])(new GUILayoutOption[0]));
+		});
+		GUILayout.Label("Shows the best creature evolved so far, the champion. If there is no best creature currently alive, it just shows a random creature from the crowd.");
 		GUILayout.EndHorizontal();
-		GUILayout.BeginHorizontal((GUILayoutOption[])(new GUILayoutOption[0]));
-		GUILayout.Label(hearticon, (GUILayoutOption[])(new GUILayoutOption[2]
+		GUILayout.BeginHorizontal();
+		GUILayout.Label(hearticon, new GUILayoutOption[2]
 		{
 			GUILayout.Height(64f),
 			GUILayout.Width(64f)
-		}));
-		GUILayout.Label("Allows you to support a creature with love. It works for the active creature which is just in the middle of the screen. The creature gets more \"children\" then the others, and everyone in the evolution who was better than this creature is killed at the moment.", (GUILayoutOption[])(new GUILayoutOption[0]));
+		});
+		GUILayout.Label("Allows you to support a creature with love. It works for the active creature which is just in the middle of the screen. The creature gets more \"children\" then the others, and everyone in the evolution who was better than this creature is killed at the moment.");
 		GUILayout.EndHorizontal();
-		GUILayout.BeginHorizontal((GUILayoutOption[])(new GUILayoutOption[0]));
-		GUILayout.Label(trashicon, (GUILayoutOption[])(new GUILayoutOption[2]
+		GUILayout.BeginHorizontal();
+		GUILayout.Label(trashicon, new GUILayoutOption[2]
 		{
 			GUILayout.Height(64f),
 			GUILayout.Width(64f)
-		}));
-		GUILayout.Label("Trashes the active creature. Kills the creature and removes it from genofond.", (GUILayoutOption[])(new GUILayoutOption[0]));
+		});
+		GUILayout.Label("Trashes the active creature. Kills the creature and removes it from genofond.");
 		GUILayout.EndHorizontal();
-		GUILayout.BeginHorizontal((GUILayoutOption[])(new GUILayoutOption[0]));
-		GUILayout.Label(saveicon, (GUILayoutOption[])(new GUILayoutOption[2]
+		GUILayout.BeginHorizontal();
+		GUILayout.Label(saveicon, new GUILayoutOption[2]
 		{
 			GUILayout.Height(64f),
 			GUILayout.Width(64f)
-		}));
-		GUILayout.Label("Saves the creature you just see to the library. You can browse your creatures later in the library.", (GUILayoutOption[])(new GUILayoutOption[0]));
+		});
+		GUILayout.Label("Saves the creature you just see to the library. You can browse your creatures later in the library.");
 		GUILayout.EndHorizontal();
-		GUILayout.BeginHorizontal((GUILayoutOption[])(new GUILayoutOption[0]));
-		GUILayout.Label(loadicon, (GUILayoutOption[])(new GUILayoutOption[2]
+		GUILayout.BeginHorizontal();
+		GUILayout.Label(loadicon, new GUILayoutOption[2]
 		{
 			GUILayout.Height(64f),
 			GUILayout.Width(64f)
-		}));
-		GUILayout.Label("Loads all the creatures saved so far, allowing an advanced evolution", (GUILayoutOption[])(new GUILayoutOption[0]));
+		});
+		GUILayout.Label("Loads all the creatures saved so far, allowing an advanced evolution");
 		GUILayout.EndHorizontal();
-		GUILayout.BeginHorizontal((GUILayoutOption[])(new GUILayoutOption[0]));
-		GUILayout.Label(recordicon, (GUILayoutOption[])(new GUILayoutOption[2]
+		GUILayout.BeginHorizontal();
+		GUILayout.Label(recordicon, new GUILayoutOption[2]
 		{
 			GUILayout.Height(64f),
 			GUILayout.Width(64f)
-		}));
-		GUILayout.Label("Records a series of images to the application data path. You can use these pictures and put them together into a video in any video editing software. The framerate slows down for the recording, to the framerate of 25.", (GUILayoutOption[])(new GUILayoutOption[0]));
+		});
+		GUILayout.Label("Records a series of images to the application data path. You can use these pictures and put them together into a video in any video editing software. The framerate slows down for the recording, to the framerate of 25.");
 		GUILayout.EndHorizontal();
-		GUILayout.BeginHorizontal((GUILayoutOption[])(new GUILayoutOption[0]));
-		GUILayout.Label(infoicon, (GUILayoutOption[])(new GUILayoutOption[2]
+		GUILayout.BeginHorizontal();
+		GUILayout.Label(infoicon, new GUILayoutOption[2]
 		{
 			GUILayout.Height(64f),
 			GUILayout.Width(64f)
-		}));
-		GUILayout.Label("Display the basic information about the current creature. Explore this to observe closer how the creatures with neural networks evolve. You can see how complex they are. Each neuron represents a simple mathematical function, and each link represents a multiplication operation and transfers the results from one neuron to other.", (GUILayoutOption[])(new GUILayoutOption[0]));
+		});
+		GUILayout.Label("Display the basic information about the current creature. Explore this to observe closer how the creatures with neural networks evolve. You can see how complex they are. Each neuron represents a simple mathematical function, and each link represents a multiplication operation and transfers the results from one neuron to other.");
 		GUILayout.EndHorizontal();
-		GUILayout.BeginHorizontal((GUILayoutOption[])(new GUILayoutOption[0]));
-		GUILayout.Label(skin1icon, (GUILayoutOption[])(new GUILayoutOption[2]
+		GUILayout.BeginHorizontal();
+		GUILayout.Label(skin1icon, new GUILayoutOption[2]
 		{
 			GUILayout.Height(64f),
 			GUILayout.Width(64f)
-		}));
-		GUILayout.Label(skin2icon, (GUILayoutOption[])(new GUILayoutOption[2]
+		});
+		GUILayout.Label(skin2icon, new GUILayoutOption[2]
 		{
 			GUILayout.Height(64f),
 			GUILayout.Width(64f)
-		}));
-		GUILayout.Label(skin3icon, (GUILayoutOption[])(new GUILayoutOption[2]
+		});
+		GUILayout.Label(skin3icon, new GUILayoutOption[2]
 		{
 			GUILayout.Height(64f),
 			GUILayout.Width(64f)
-		}));
-		GUILayout.Label("The creatures can have different looks, although the physical model stays the same. To have a better performance of the evolution, go with the simple skin. In the library, you can see how the same creatures look like bacteries or insects.", (GUILayoutOption[])(new GUILayoutOption[0]));
+		});
+		GUILayout.Label("The creatures can have different looks, although the physical model stays the same. To have a better performance of the evolution, go with the simple skin. In the library, you can see how the same creatures look like bacteries or insects.");
 		GUILayout.EndHorizontal();
 		GUILayout.EndScrollView();
 		GUILayout.FlexibleSpace();
-		if (GUILayout.Button("Back to main menu", (GUILayoutOption[])(new GUILayoutOption[0])))
+		if (GUILayout.Button("Back to main menu"))
 		{
 			menucontext = "start";
 		}
@@ -351,32 +349,32 @@ public class main_menu : MonoBehaviour
 	
 	public virtual void startMenu()
 	{
-		int num = 30;
-		GUILayout.BeginArea(new Rect(checked((float)(Screen.width / 2 - 80)), checked((float)(Screen.height / 2 - 140)), 160f, 280f));
-		if (GUILayout.Button("Start training", (GUILayoutOption[])(new GUILayoutOption[1] { GUILayout.Height(checked((float)num)) })))
+		int buttonHeight = 30;
+		GUILayout.BeginArea(new Rect(Screen.width / 2 - 80, Screen.height / 2 - 140, 160f, 280f));
+		if (GUILayout.Button("Start training", GUILayout.Height(buttonHeight)))
 		{
 			startTraining();
 		}
-		if (GUILayout.Button("Tweak training", (GUILayoutOption[])(new GUILayoutOption[1] { GUILayout.Height(checked((float)num)) })))
+		if (GUILayout.Button("Tweak training", GUILayout.Height(buttonHeight)))
 		{
 			menucontext = "train";
 		}
-		if (GUILayout.Button("Browse library", (GUILayoutOption[])(new GUILayoutOption[1] { GUILayout.Height(checked((float)num)) })))
+		if (GUILayout.Button("Browse library", GUILayout.Height(buttonHeight)))
 		{
 			saveSettings();
 			Application.LoadLevel("libraryStage");
 		}
-		if (GUILayout.Button("Help", (GUILayoutOption[])(new GUILayoutOption[1] { GUILayout.Height(checked((float)num)) })))
+		if (GUILayout.Button("Help", GUILayout.Height(buttonHeight)))
 		{
 			menucontext = "help";
 		}
-		if (GUILayout.Button("Exit", (GUILayoutOption[])(new GUILayoutOption[1] { GUILayout.Height(checked((float)num)) })))
+		if (GUILayout.Button("Exit", GUILayout.Height(buttonHeight)))
 		{
 			saveSettings();
 			Application.Quit();
 		}
-		GUILayout.Box("creature skin", (GUILayoutOption[])(new GUILayoutOption[0]));
-		activeSkin = Boo.Lang.Runtime.RuntimeServices.UnboxInt32(UnityRuntimeServices.Invoke((object)typeof(GUILayout), "SelectionGrid", new object[4]
+		GUILayout.Box("creature skin");
+		activeSkin = Boo.Lang.Runtime.RuntimeServices.UnboxInt32(UnityRuntimeServices.Invoke(typeof(GUILayout), "SelectionGrid", new object[4]
 		{
 			activeSkin,
 			skins,
@@ -391,8 +389,7 @@ public class main_menu : MonoBehaviour
 	{
 		if (Application.loadedLevelName == "menu")
 		{
-			string empty = string.Empty;
-			GUI.Box(new Rect(0f, 0f, checked((float)Screen.width), checked((float)Screen.height)), empty);
+			GUI.Box(new Rect(0f, 0f, Screen.width, Screen.height), string.Empty);
 			if (menucontext == "start")
 			{
 				startMenu();
