@@ -22,9 +22,9 @@ public class selffitness : UnityEngine.MonoBehaviour
 
 	private creaturecare cc;
 
-	private Vector3 startpos = new Vector3((float)0, (float)0, (float)0);
+	private Vector3 startpos = Vector3.zero;
 
-	private Vector3 lastpos = new Vector3((float)0, (float)0, (float)0);
+	private Vector3 lastpos = Vector3.zero;
 
 	/// <summary>
 	/// Period in seconds between fitness calls, and the time unit the scores are divided by:
@@ -138,26 +138,26 @@ public class selffitness : UnityEngine.MonoBehaviour
 		while (enumerator.MoveNext())
 		{
 			object current = enumerator.Current;
-			object obj = UnityRuntimeServices.Invoke(current, "GetComponent", new object[1]
+			object act = UnityRuntimeServices.Invoke(current, "GetComponent", new object[1]
 			{
 				typeof(actuators)
 			}, typeof(MonoBehaviour));
 			UnityRuntimeServices.Update(enumerator, current);
 
-			if (!RuntimeServices.EqualityOperator(obj, null))
+			if (!RuntimeServices.EqualityOperator(act, null))
 			{
-				RuntimeServices.SetProperty(obj, "en", 1);
+				RuntimeServices.SetProperty(act, "en", 1);
 			}
 
-			object obj2 = UnityRuntimeServices.Invoke(current, "GetComponent", new object[1]
+			object sens = UnityRuntimeServices.Invoke(current, "GetComponent", new object[1]
 			{
 				typeof(sensors)
 			}, typeof(MonoBehaviour));
 			UnityRuntimeServices.Update(enumerator, current);
 
-			if (!RuntimeServices.EqualityOperator(obj2, null))
+			if (!RuntimeServices.EqualityOperator(sens, null))
 			{
-				sensInputs.Add(UnityRuntimeServices.GetProperty(obj2, "outputs"));
+				sensInputs.Add(UnityRuntimeServices.GetProperty(sens, "outputs"));
 			}
 		}
 		// Chooses which row of targetOrderArray this trial follows.
@@ -171,25 +171,25 @@ public class selffitness : UnityEngine.MonoBehaviour
 	/// </summary>
 	public virtual void reTarget(int step)
 	{
-		UnityScript.Lang.Array array = Subject.limbs;
-		Vector3 vector = new Vector3((float)0, (float)0, (float)1);
+		UnityScript.Lang.Array limbs = Subject.limbs;
+		Vector3 vector = Vector3.forward;
 		// Turns the forward unit vector about the vertical axis; a step of 90 puts the target
 		// along +x. The vector's y stays 0.
-		Quaternion quaternion = Quaternion.AngleAxis((float)step, new Vector3((float)0, (float)1, (float)0));
-		vector = quaternion * vector;
-		vector *= (float)creaturecare.targetdistance;
-		vector.x = (float)RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Addition", vector.x, UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(array[0], "position"), "x")));
-		vector.z = (float)RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Addition", vector.z, UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(array[0], "position"), "z")));
+		Quaternion turn = Quaternion.AngleAxis(step, Vector3.up);
+		vector = turn * vector;
+		vector *= creaturecare.targetdistance;
+		vector.x = RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Addition", vector.x, UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(limbs[0], "position"), "x")));
+		vector.z = RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Addition", vector.z, UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(limbs[0], "position"), "z")));
 		// Both distances leave out height, so only ground progress toward the old target counts.
 		d1 = Subject.targetpos.position - startpos;
 		d1.y = 0;
-		d2 = Subject.targetpos.position - ((UnityEngine.Component)this).transform.position;
+		d2 = Subject.targetpos.position - transform.position;
 		d2.y = 0;
 		targetFitnessAccum = d1.magnitude - d2.magnitude;
 		targetFitness += targetFitnessAccum / 2f;
 		// A new leg starts here: distance covered so far is moved into distanceFitnessAccum, and
 		// fitness measures d from this new start.
-		startpos = ((UnityEngine.Component)this).transform.position;
+		startpos = transform.position;
 		distanceFitnessAccum += distanceSubFitness;
 		distanceSubFitness = 0;
 		Subject.targetpos.position = vector;
@@ -201,7 +201,7 @@ public class selffitness : UnityEngine.MonoBehaviour
 		float value = 0;
 		if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThan", UnityEngine.Time.time, stime)))
 		{
-			value = Mathf.Clamp((float)RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Division", RuntimeServices.InvokeBinaryOperator("op_Subtraction", UnityEngine.Time.time, stime), dur)), (float)0, 1f);
+			value = Mathf.Clamp(RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Division", RuntimeServices.InvokeBinaryOperator("op_Subtraction", UnityEngine.Time.time, stime), dur)), 0, 1f);
 		}
 		return RuntimeServices.InvokeBinaryOperator("op_Multiply", fit, value);
 	}
@@ -209,17 +209,17 @@ public class selffitness : UnityEngine.MonoBehaviour
 	public virtual void fitness()
 	{
 		int num = 0;
-		float num2 = Subject.bodypress / ((float)25 * (UnityEngine.Time.time - Subject.starttime));
+		float pressRate = Subject.bodypress / (25 * (UnityEngine.Time.time - Subject.starttime));
 
-		if (!(num2 <= 0.01f))
+		if (!(pressRate <= 0.01f))
 		{
 			if (num > 150)
 			{
-				UnityEngine.Debug.Log(num2);
+				UnityEngine.Debug.Log(pressRate);
 			}
 		}
 
-		if (!(Subject.bodypress / ((float)25 * (UnityEngine.Time.time - Subject.starttime)) <= 0.9f))
+		if (!(Subject.bodypress / (25 * (UnityEngine.Time.time - Subject.starttime)) <= 0.9f))
 		{
 			if (num > 150)
 			{
@@ -244,70 +244,62 @@ public class selffitness : UnityEngine.MonoBehaviour
 					while (enumerator.MoveNext())
 					{
 						object current = enumerator.Current;
-
+						object body = UnityRuntimeServices.GetProperty(current, "rigidbody");
+						RuntimeServices.SetProperty(body, "angularVelocity", Vector3.zero);
+						UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]
 						{
-							Vector3 vector = new Vector3((float)0, (float)0, (float)0);
-							object obj = UnityRuntimeServices.GetProperty(current, "rigidbody");
-							RuntimeServices.SetProperty(obj, "angularVelocity", vector);
-							UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]
-							{
-								new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(current, "rigidbody", obj)
-							});
-							UnityRuntimeServices.Update(enumerator, current);
-							Vector3 vector2 = new Vector3((float)0, (float)0, (float)0);
-							object obj2 = UnityRuntimeServices.GetProperty(current, "rigidbody");
-							RuntimeServices.SetProperty(obj2, "velocity", vector2);
-							UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]
-							{
-								new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(current, "rigidbody", obj2)
-							});
-							UnityRuntimeServices.Update(enumerator, current);
-						}
+							new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(current, "rigidbody", body)
+						});
+						UnityRuntimeServices.Update(enumerator, current);
+						body = UnityRuntimeServices.GetProperty(current, "rigidbody");
+						RuntimeServices.SetProperty(body, "velocity", Vector3.zero);
+						UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]
+						{
+							new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(current, "rigidbody", body)
+						});
+						UnityRuntimeServices.Update(enumerator, current);
 					}
-					startpos = ((UnityEngine.Component)this).transform.position;
-					lastpos = ((UnityEngine.Component)this).transform.position;
+					startpos = transform.position;
+					lastpos = transform.position;
 					evaluate = true;
 					// Reads element 4 of the creature's own sensor outputs, the signed angle to
 					// the target.
 					lastdir = sensoutputs[4];
 					reTarget(targetOrderArray[targetOrder][0]);
 				}
-				evalsteps = checked(evalsteps + 1);
+				evalsteps++;
 				// Horizontal distance from the current leg start. distanceFitness adds the legs
 				// already finished.
-				d = Vector2.Distance(new Vector2(startpos.x, startpos.z), new Vector2(((UnityEngine.Component)this).transform.position.x, ((UnityEngine.Component)this).transform.position.z));
-				lastpos.x = ((UnityEngine.Component)this).transform.position.x;
-				lastpos.z = ((UnityEngine.Component)this).transform.position.z;
+				d = Vector2.Distance(new Vector2(startpos.x, startpos.z), new Vector2(transform.position.x, transform.position.z));
+				lastpos.x = transform.position.x;
+				lastpos.z = transform.position.z;
 				distanceSubFitness = d;
 				distanceFitness = distanceFitnessAccum + distanceSubFitness;
 				// Height of the root above half the first limb's y scale. The running sum divided
 				// by evalsteps gives the mean height, and maxHeightFitness keeps the peak.
-				heightFitnessAccum = (float)RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Addition", heightFitnessAccum, RuntimeServices.InvokeBinaryOperator("op_Subtraction", ((UnityEngine.Component)this).transform.position.y, RuntimeServices.InvokeBinaryOperator("op_Division", UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(Subject.limbs[0], "localScale"), "y"), 2f))));
-				heightFitness = heightFitnessAccum / (float)evalsteps;
-				maxHeightFitness = Mathf.Max(maxHeightFitness, (float)RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", ((UnityEngine.Component)this).transform.position.y, RuntimeServices.InvokeBinaryOperator("op_Division", UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(Subject.limbs[0], "localScale"), "y"), 2f))));
-				maxHeightDifference = Mathf.Max(maxHeightDifference, ((UnityEngine.Component)this).transform.position.y - startpos.y);
+				heightFitnessAccum = RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Addition", heightFitnessAccum, RuntimeServices.InvokeBinaryOperator("op_Subtraction", transform.position.y, RuntimeServices.InvokeBinaryOperator("op_Division", UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(Subject.limbs[0], "localScale"), "y"), 2f))));
+				heightFitness = heightFitnessAccum / evalsteps;
+				maxHeightFitness = Mathf.Max(maxHeightFitness, RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", transform.position.y, RuntimeServices.InvokeBinaryOperator("op_Division", UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(Subject.limbs[0], "localScale"), "y"), 2f))));
+				maxHeightDifference = Mathf.Max(maxHeightDifference, transform.position.y - startpos.y);
 				// Turns the mean of the steps before back into their sum, so that the division
 				// below gives the mean over all steps and limbs.
-				noTouchGroundFitness *= checked((evalsteps - 1) * sensInputs.length);
+				noTouchGroundFitness *= (evalsteps - 1) * sensInputs.length;
 				num = 0;
 				while (num < sensInputs.length)
 				{
 					// Element 0 of each sensor array is its contact flag, so 1 minus it counts
 					// limbs off the ground.
-					noTouchGroundFitness = (float)RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Addition", noTouchGroundFitness, RuntimeServices.InvokeBinaryOperator("op_Subtraction", 1, RuntimeServices.GetSlice(sensInputs[num], string.Empty, new object[]
+					noTouchGroundFitness = RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Addition", noTouchGroundFitness, RuntimeServices.InvokeBinaryOperator("op_Subtraction", 1, RuntimeServices.GetSlice(sensInputs[num], string.Empty, new object[]
 					{
 						0
 					}))));
-					checked
-					{
-						num++;
-					}
+					num++;
 				}
-				noTouchGroundFitnessAccum = (float)RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Addition", noTouchGroundFitnessAccum, RuntimeServices.InvokeBinaryOperator("op_Multiply", RuntimeServices.InvokeBinaryOperator("op_Subtraction", 1, RuntimeServices.GetSlice(sensInputs[0], string.Empty, new object[]
+				noTouchGroundFitnessAccum = RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Addition", noTouchGroundFitnessAccum, RuntimeServices.InvokeBinaryOperator("op_Multiply", RuntimeServices.InvokeBinaryOperator("op_Subtraction", 1, RuntimeServices.GetSlice(sensInputs[0], string.Empty, new object[]
 				{
 					0
 				})), 3)));
-				noTouchGroundFitness /= checked(evalsteps * sensInputs.length);
+				noTouchGroundFitness /= evalsteps * sensInputs.length;
 				// Finds the lowest collider bottom over all limbs. jumpFitness keeps the highest
 				// such value, so it rises only when the whole body is clear of the ground.
 				minbound = 10000f;
@@ -315,7 +307,7 @@ public class selffitness : UnityEngine.MonoBehaviour
 				while (enumerator2.MoveNext())
 				{
 					object current2 = enumerator2.Current;
-					minbound = Mathf.Min(minbound, (float)RuntimeServices.UnboxSingle(UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(current2, "rigidbody"), "collider"), "bounds"), "min"), "y")));
+					minbound = Mathf.Min(minbound, RuntimeServices.UnboxSingle(UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(current2, "rigidbody"), "collider"), "bounds"), "min"), "y")));
 					UnityRuntimeServices.Update(enumerator2, current2);
 				}
 				jumpFitness = Mathf.Max(jumpFitness, minbound);
@@ -325,17 +317,17 @@ public class selffitness : UnityEngine.MonoBehaviour
 				// 15, 25 and 35 seconds after starttime.
 				if (rs.fitnesstype >= 4)
 				{
-					if (!(UnityEngine.Time.time <= Subject.starttime + (float)waitStartTime + Subject.evaltime / 3f) && targetrotation == 0)
+					if (!(UnityEngine.Time.time <= Subject.starttime + waitStartTime + Subject.evaltime / 3f) && targetrotation == 0)
 					{
 						reTarget(targetOrderArray[targetOrder][1]);
 						targetrotation = 1;
 					}
-					if (!(UnityEngine.Time.time <= Subject.starttime + (float)waitStartTime + 2f * Subject.evaltime / 3f) && targetrotation == 1)
+					if (!(UnityEngine.Time.time <= Subject.starttime + waitStartTime + 2f * Subject.evaltime / 3f) && targetrotation == 1)
 					{
 						reTarget(targetOrderArray[targetOrder][2]);
 						targetrotation = 2;
 					}
-					if (!(UnityEngine.Time.time <= Subject.starttime + (float)waitStartTime + Subject.evaltime))
+					if (!(UnityEngine.Time.time <= Subject.starttime + waitStartTime + Subject.evaltime))
 					{
 						reTarget(0);
 						targetrotation = 3;
@@ -358,7 +350,7 @@ public class selffitness : UnityEngine.MonoBehaviour
 				{
 					// Mean speed scaled by 40: 5 units covered in 20 steps (10 seconds) gives 40 *
 					// 5 / 10 = 20, which becomes 0.2 after the division by 100 below.
-					Subject.fitness = 40f * distanceFitness / ((float)evalsteps * fitstep);
+					Subject.fitness = 40f * distanceFitness / (evalsteps * fitstep);
 				}
 				if (rs.fitnesstype == 1)
 				{
@@ -376,11 +368,11 @@ public class selffitness : UnityEngine.MonoBehaviour
 					{
 						df = RuntimeServices.UnboxInt32(ScaleByElapsed(-500f, 1000f, distanceFitness));
 					}
-					Subject.fitness = (10f * m * hf + 10f * m * mhf + 10f * m * ntgf + checked(100 * df) * hf + df) / ((float)evalsteps * fitstep);
+					Subject.fitness = (10f * m * hf + 10f * m * mhf + 10f * m * ntgf + checked(100 * df) * hf + df) / (evalsteps * fitstep);
 				}
 				if (rs.fitnesstype == 4)
 				{
-					Subject.fitness = ((float)checked(df + 10 * tf + 100 * df * tf) + 10f * targetFitness) / ((float)evalsteps * fitstep);
+					Subject.fitness = ((float)checked(df + 10 * tf + 100 * df * tf) + 10f * targetFitness) / (evalsteps * fitstep);
 				}
 				if (rs.fitnesstype == 5)
 				{
@@ -389,19 +381,19 @@ public class selffitness : UnityEngine.MonoBehaviour
 						df = RuntimeServices.UnboxInt32(ScaleByElapsed(-500f, 1000f, distanceFitness));
 						tf = RuntimeServices.UnboxInt32(ScaleByElapsed(1000f, 10000f, targetFitness));
 					}
-					Subject.fitness = (checked(10f * m * hf + 10f * m * mhf + 10f * m * ntgf + 10 * df * hf + df + 10 * tf + 100 * df * tf) + 10f * targetFitness) / ((float)evalsteps * fitstep);
+					Subject.fitness = (checked(10f * m * hf + 10f * m * mhf + 10f * m * ntgf + 10 * df * hf + df + 10 * tf + 100 * df * tf) + 10f * targetFitness) / (evalsteps * fitstep);
 				}
 				Subject.fitness /= 100f;
 				// A root below y = 0 has fallen through the ground; the creature is removed
 				// without its result being recorded.
-				if (!(((UnityEngine.Component)this).transform.position.y >= 0))
+				if (!(transform.position.y >= 0))
 				{
 					cc.killCreature(Subject);
 					return;
 				}
 				// Trial over. A genome tested more than once keeps its lowest score, so its worst
 				// run decides.
-				if (!(UnityEngine.Time.time <= Subject.starttime + (float)waitStartTime + Subject.evaltime))
+				if (!(UnityEngine.Time.time <= Subject.starttime + waitStartTime + Subject.evaltime))
 				{
 					if (Subject.genome.tests > 0)
 					{
@@ -411,7 +403,7 @@ public class selffitness : UnityEngine.MonoBehaviour
 					{
 						Subject.genome.fitness = Subject.fitness;
 					}
-					Subject.genome.tests = checked(Subject.genome.tests + 1);
+					Subject.genome.tests++;
 					// A zero fitness is replaced by a tiny positive value so that it is never
 					// exactly zero.
 					if (Subject.genome.fitness == 0)
@@ -425,21 +417,18 @@ public class selffitness : UnityEngine.MonoBehaviour
 					{
 						if (!rootscript.genapproach)
 						{
-							bool flag = true;
+							bool isNew = true;
 							num = 0;
 							while (num < rs.genopool.length)
 							{
 								if (RuntimeServices.EqualityOperator(rs.genopool[num], Subject.genome))
 								{
-									flag = false;
+									isNew = false;
 									break;
 								}
-								checked
-								{
-									num++;
-								}
+								num++;
 							}
-							if (flag)
+							if (isNew)
 							{
 								rs.genopool.Add(Subject.genome);
 							}
@@ -462,17 +451,17 @@ public class selffitness : UnityEngine.MonoBehaviour
 		{
 			// Shown creatures are not scored. The controller starts after 2 seconds, and the
 			// creature is removed at the same end time as a scored trial.
-			num2 = Subject.bodypress / ((float)25 * (UnityEngine.Time.time - Subject.starttime));
+			pressRate = Subject.bodypress / (25 * (UnityEngine.Time.time - Subject.starttime));
 
-			if (!(num2 <= 0.01f))
+			if (!(pressRate <= 0.01f))
 			{
 				if (num > 150)
 				{
-					UnityEngine.Debug.Log(num2);
+					UnityEngine.Debug.Log(pressRate);
 				}
 			}
 
-			if (!(Subject.bodypress / ((float)25 * (UnityEngine.Time.time - Subject.starttime)) <= 0.9f))
+			if (!(Subject.bodypress / (25 * (UnityEngine.Time.time - Subject.starttime)) <= 0.9f))
 			{
 				if (num > 150)
 				{
@@ -484,7 +473,7 @@ public class selffitness : UnityEngine.MonoBehaviour
 			{
 				evaluate = true;
 			}
-			if (!(UnityEngine.Time.time <= Subject.starttime + (float)waitStartTime + Subject.evaltime))
+			if (!(UnityEngine.Time.time <= Subject.starttime + waitStartTime + Subject.evaltime))
 			{
 				cc.killCreature(Subject);
 			}
@@ -497,9 +486,9 @@ public class selffitness : UnityEngine.MonoBehaviour
 		GameObject gameObject = UnityEngine.GameObject.Find("aroot");
 		rs = (rootscript)gameObject.GetComponent(typeof(rootscript));
 		cc = (creaturecare)gameObject.GetComponent(typeof(creaturecare));
-		sensors component = (sensors)((UnityEngine.Component)((UnityEngine.Component)this).transform).GetComponent(typeof(sensors));
+		sensors sens = (sensors)transform.GetComponent(typeof(sensors));
 		// Keeps the array itself, so later reads see the current sensor values.
-		sensoutputs = component.outputs;
+		sensoutputs = sens.outputs;
 		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(Subject.limbs);
 		while (enumerator.MoveNext())
 		{
@@ -510,7 +499,7 @@ public class selffitness : UnityEngine.MonoBehaviour
 		// wakeup fills sensInputs at 0.5 seconds, well before the first fitness call at
 		// waitStartTime needs it.
 		Invoke("wakeup", 0.5f);
-		InvokeRepeating("fitness", (float)waitStartTime, fitstep);
+		InvokeRepeating("fitness", waitStartTime, fitstep);
 	}
 
 	/// <summary>

@@ -23,24 +23,24 @@ public class sensors : UnityEngine.MonoBehaviour
 	public UnityEngine.Transform myTransform;
 	private Vector3 dir;
 	private float velsmooth = 100f;
-	private Vector3 vel = new Vector3((float)0, (float)0, (float)0);
-	private Vector3 u = new Vector3((float)0, (float)0, (float)1);
-	private Vector3 f = new Vector3((float)1, (float)0, (float)0);
-	private Vector2 dir2 = new Vector2((float)0, (float)1);
-	private Vector2 vel2 = new Vector2((float)0, (float)1);
-	private float a;
+	private Vector3 vel = Vector3.zero;
+	private Vector3 u = Vector3.forward;
+	private Vector3 f = Vector3.right;
+	private Vector2 dir2 = new Vector2(0, 1);
+	private Vector2 vel2 = new Vector2(0, 1);
+	private float targetAngle;
 	public ConfigurableJoint cj;
 	private float maxvel;
-	private Vector3 lastAvel = new Vector3((float)0, (float)0, (float)0);
+	private Vector3 lastAvel = Vector3.zero;
 	private float velChangeAccum;
 	public float velChangeNorm;
 	private float cjvelChangeAccum;
 	private float cjvelChangeNorm;
 	public float bodypress;
 	public float bodypressNorm;
-	public Vector3 avel = new Vector3((float)0, (float)0, (float)0);
+	public Vector3 avel = Vector3.zero;
 	public Transform CachedTransform;
-	private float i;
+	private float steps;
 	private bool doshakecheck = true;
 	public Creature Subject;
 	private creaturecare cc;
@@ -50,14 +50,14 @@ public class sensors : UnityEngine.MonoBehaviour
 
 	public virtual void Awake()
 	{
-		myTransform = ((UnityEngine.Component)this).transform;
+		myTransform = transform;
 		// Transforms whose name begins with body skip the joint check, and only the others fetch
 		// their ConfigurableJoint.
-		doshakecheck = !Boo.Lang.Runtime.RuntimeServices.Mid(((UnityEngine.Object)((UnityEngine.Component)this).transform).name, 0, 4).Equals("body");
+		doshakecheck = !Boo.Lang.Runtime.RuntimeServices.Mid(transform.name, 0, 4).Equals("body");
 		cjvelChangeNorm = 1f;
 		if (doshakecheck)
 		{
-			cj = (ConfigurableJoint)((UnityEngine.Component)this).GetComponent(typeof(ConfigurableJoint));
+			cj = (ConfigurableJoint)GetComponent(typeof(ConfigurableJoint));
 		}
 	}
 
@@ -99,40 +99,40 @@ public class sensors : UnityEngine.MonoBehaviour
 			dir2.y = dir.z;
 			outputs[6] = dir2.magnitude;
 			dir2.Normalize();
-			vel2.x = ((UnityEngine.Component)this).transform.forward.x;
-			vel2.y = ((UnityEngine.Component)this).transform.forward.z;
+			vel2.x = transform.forward.x;
+			vel2.y = transform.forward.z;
 			vel2.Normalize();
 			// Angle from the limb's horizontal facing to the target in radians, wrapped into
 			// -pi..pi. A raw difference of 1.5 pi becomes -0.5 pi, so the sign tells which way to
 			// turn.
-			a = Mathf.Atan2(dir2.y, dir2.x) - Mathf.Atan2(vel2.y, vel2.x);
-			if (!(a >= -3.1415927f))
+			targetAngle = Mathf.Atan2(dir2.y, dir2.x) - Mathf.Atan2(vel2.y, vel2.x);
+			if (!(targetAngle >= -Mathf.PI))
 			{
-				a += 6.2831855f;
+				targetAngle += 2 * Mathf.PI;
 			}
-			if (!(a <= 3.1415927f))
+			if (!(targetAngle <= Mathf.PI))
 			{
-				a -= 6.2831855f;
+				targetAngle -= 2 * Mathf.PI;
 			}
-			outputs[4] = a;
-			outputs[5] = Mathf.Sign(a);
+			outputs[4] = targetAngle;
+			outputs[5] = Mathf.Sign(targetAngle);
 		}
 
-		if (!(i <= 150))
+		if (!(steps <= 150))
 		{
 			// Averages only over the steps after 150, the same steps FixedUpdate has added up.
-			velChangeNorm = velChangeAccum / (i - 150);
-			bodypressNorm = bodypress / i;
+			velChangeNorm = velChangeAccum / (steps - 150);
+			bodypressNorm = bodypress / steps;
 		}
 
-		avel = new Vector3((float)0, (float)0, (float)0);
+		avel = Vector3.zero;
 		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(Subject.limbs);
 		while (enumerator.MoveNext())
 		{
 			object current = enumerator.Current;
 			avel += ((Transform)current).rigidbody.angularVelocity;
 		}
-		avel /= (float)Subject.limbs.length;
+		avel /= Subject.limbs.length;
 	}
 
 	/// <summary>
@@ -149,11 +149,11 @@ public class sensors : UnityEngine.MonoBehaviour
 
 	public virtual void FixedUpdate()
 	{
-		i += 1;
-		if (!(i <= 150))
+		steps += 1;
+		if (!(steps <= 150))
 		{
-			velChangeAccum += (((UnityEngine.Component)((UnityEngine.Component)this).transform).rigidbody.angularVelocity - lastAvel).magnitude;
-			lastAvel = ((UnityEngine.Component)((UnityEngine.Component)this).transform).rigidbody.angularVelocity;
+			velChangeAccum += (transform.rigidbody.angularVelocity - lastAvel).magnitude;
+			lastAvel = transform.rigidbody.angularVelocity;
 		}
 	}
 }

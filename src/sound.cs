@@ -19,12 +19,12 @@ public class sound : UnityEngine.MonoBehaviour
 		{
 			if (!RuntimeServices.EqualityOperator(UnityRuntimeServices.GetProperty(collision, "rigidbody"), null))
 			{
-				object property = UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(collision, "rigidbody"), "gameObject"), "transform"), "localScale");
-				object rhs = RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", UnityRuntimeServices.GetProperty(property, "x"), UnityRuntimeServices.GetProperty(property, "y")), UnityRuntimeServices.GetProperty(property, "z"));
-				object value = RuntimeServices.InvokeBinaryOperator("op_Subtraction", 1, RuntimeServices.InvokeBinaryOperator("op_Division", rhs, 4f));
-				((UnityEngine.Component)this).audio.volume = (float)RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Multiply", RuntimeServices.InvokeBinaryOperator("op_Multiply", UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(collision, "relativeVelocity"), "magnitude"), rhs), 2f));
-				((UnityEngine.Component)this).audio.pitch = (float)RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Division", value, 2f));
-				((UnityEngine.Component)this).audio.Play();
+				object scale = UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(collision, "rigidbody"), "gameObject"), "transform"), "localScale");
+				object scaleSum = RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", UnityRuntimeServices.GetProperty(scale, "x"), UnityRuntimeServices.GetProperty(scale, "y")), UnityRuntimeServices.GetProperty(scale, "z"));
+				object pitch = RuntimeServices.InvokeBinaryOperator("op_Subtraction", 1, RuntimeServices.InvokeBinaryOperator("op_Division", scaleSum, 4f));
+				audio.volume = RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Multiply", RuntimeServices.InvokeBinaryOperator("op_Multiply", UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(collision, "relativeVelocity"), "magnitude"), scaleSum), 2f));
+				audio.pitch = RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Division", pitch, 2f));
+				audio.Play();
 			}
 		}
 	}

@@ -12,13 +12,13 @@ public class targettrack : UnityEngine.MonoBehaviour
 	public UnityEngine.Transform ttarget;
 	public UnityEngine.Transform myTransform;
 	public float smooth = 2f;
-	public Vector3 relativePos = new Vector3((float)0, (float)0, (float)0);
+	public Vector3 relativePos = Vector3.zero;
 
 
 	public virtual void Awake()
 	{
-		myTransform = ((UnityEngine.Component)this).transform;
-		InvokeRepeating("ReTrack", (float)0, 0.2f);
+		myTransform = transform;
+		InvokeRepeating("ReTrack", 0, 0.2f);
 	}
 
 	public virtual void ReTrack()
@@ -28,9 +28,9 @@ public class targettrack : UnityEngine.MonoBehaviour
 			relativePos = ttarget.position - myTransform.position;
 			relativePos.y = 0;
 			myTransform.LookAt(ttarget);
-			float y = relativePos.magnitude / 2;
+			float length = relativePos.magnitude / 2;
 			Vector3 vector = myTransform.localScale;
-			vector.z = y;
+			vector.z = length;
 			myTransform.localScale = vector;
 		}
 	}
