@@ -24,11 +24,7 @@ public class Genome
 	}
 	
 	public virtual Genome Copy() {
-		Genome genome = null;
-		GenomeLimb limb = null;
-		GenomeLink link = null;
-		GenomeNeuron neuron = null;
-		genome = (Genome) new Genome();
+		Genome genome = new Genome();
 		genome.fitness = fitness;
 		genome.likeFitness = likeFitness;
 		genome.tests = tests;
@@ -36,16 +32,13 @@ public class Genome
 		genome.crossovers = crossovers;
 		genome.generations = generations;
 		genome.environment = environment;
-		foreach(object limb_loopVariable in limbs){
-			limb = (GenomeLimb) limb_loopVariable;
+		foreach(GenomeLimb limb in limbs){
 			genome.limbs.Add(Boo.Lang.Runtime.RuntimeServices.Invoke(limb, "Copy", new object[1]));
 		}
-		foreach(object neuron_loopVariable in neurons){
-			neuron = (GenomeNeuron) neuron_loopVariable;
+		foreach(GenomeNeuron neuron in neurons){
 			genome.neurons.Add(Boo.Lang.Runtime.RuntimeServices.Invoke(neuron, "Copy", new object[0]));
 		}
-		foreach(object link_loopVariable in links){
-			link = (GenomeLink) link_loopVariable;
+		foreach(GenomeLink link in links){
 			genome.links.Add(Boo.Lang.Runtime.RuntimeServices.Invoke(link, "Copy", new object[0]));
 		}
 		return genome;
@@ -115,7 +108,7 @@ public class Genome
 		UnityScript.Lang.Array limbspars = null;
 		int r = default(int);
 		totallimbs = GenomeEvolver.getLimbsAll(genome);
-		g = (UnityScript.Lang.Array) new UnityScript.Lang.Array(new float[] {fitness, likeFitness, tests, mutations, crossovers, generations, environment, totallimbs.length, neurons.length, links.length});
+		g = new UnityScript.Lang.Array(new float[] {fitness, likeFitness, tests, mutations, crossovers, generations, environment, totallimbs.length, neurons.length, links.length});
 		limbspars = new UnityScript.Lang.Array();
 		limbspars.Add(-1);
 		foreach(object limb in totallimbs){

@@ -20,25 +20,25 @@ public class GenomeEvolver : MonoBehaviour
 
     public static GenomeNeuron RandomGenomeNeuron()
     {
-        GenomeNeuron topull = new GenomeNeuron();
-        topull.ntype = UnityEngine.Random.Range(0, neurontypes.Length);
+        GenomeNeuron neuron = new GenomeNeuron();
+        neuron.ntype = UnityEngine.Random.Range(0, neurontypes.Length);
 
         if (UnityEngine.Random.value < 0.33f)
         {
-            topull.ntype = 14;
+            neuron.ntype = 14;
         }
 
         if (UnityEngine.Random.value < 0.33f)
         {
-            topull.ntype = 13;
+            neuron.ntype = 13;
         }
 
-        topull.inputscount = System.Convert.ToInt32(neurontypes[topull.ntype][1]);
-        for (int i = 0; i < topull.inputscount; i += 1)
+        neuron.inputscount = System.Convert.ToInt32(neurontypes[neuron.ntype][1]);
+        for (int i = 0; i < neuron.inputscount; i += 1)
         {
-            topull.inputs[i] = UnityEngine.Random.value * 2 - 1;
+            neuron.inputs[i] = UnityEngine.Random.value * 2 - 1;
         }
-        return topull;
+        return neuron;
     }
 
     public static UnityScript.Lang.Array GetFreeInputs(dynamic neurons, dynamic limb)
@@ -633,18 +633,16 @@ public class GenomeEvolver : MonoBehaviour
         GenomeLimb limb = null;
         int i = 0;
         int j = 0;
-        GenomeLimb mlimb;
         dynamic limbs = getLimbsAll(genome);
-        int avgs = 0;
-        foreach (GenomeLimb limbsItem in limbs)
+        int bodyparts = 0;
+        foreach (GenomeLimb mlimb in limbs)
         {
-            mlimb = ((GenomeLimb)(limbsItem));
             if (mlimb.symm)
             {
-                avgs += (mlimb.limbs.length + 1 + mlimb.recursion);
+                bodyparts += (mlimb.limbs.length + 1 + mlimb.recursion);
             }
 
-            avgs += (mlimb.recursion + 1);
+            bodyparts += (mlimb.recursion + 1);
         }
 
         for (j = (limbs.length - 1); (j > -1); j += -1)
@@ -688,17 +686,17 @@ public class GenomeEvolver : MonoBehaviour
                 }
 
                 scaledprob = prob;
-                if (avgs > (MAXLIMBS / 1.5f))
+                if (bodyparts > (MAXLIMBS / 1.5f))
                 {
                     scaledprob = (prob * 1.5f);
                 }
 
-                if (avgs > MAXLIMBS)
+                if (bodyparts > MAXLIMBS)
                 {
                     scaledprob = prob * 2;
                 }
 
-                if (avgs > (MAXLIMBS + 2))
+                if (bodyparts > (MAXLIMBS + 2))
                 {
                     scaledprob = prob * 10;
                 }
@@ -802,25 +800,20 @@ public class GenomeEvolver : MonoBehaviour
     public static void linksCleanup(dynamic genome)
     {
         GenomeLink clink = null;
-        GenomeLimb limb = null;
-        GenomeNeuron cneuron = null;
         int j;
         dynamic limbs = getLimbsAll(genome);
-        foreach (GenomeNeuron cneuron1 in genome.neurons)
+        foreach (GenomeNeuron cneuron in genome.neurons)
         {
-            cneuron = ((GenomeNeuron)(cneuron1));
-            cneuron.inputsocc = (new int[(3)]);
+            cneuron.inputsocc = new int[3];
         }
 
-        foreach (GenomeLimb limb1 in limbs)
+        foreach (GenomeLimb limb in limbs)
         {
-            limb = ((GenomeLimb)(limb1));
-            limb.inputsocc = (new int[(4)]);
+            limb.inputsocc = new int[4];
         }
 
-        foreach (GenomeLimb limb2 in limbs)
+        foreach (GenomeLimb limb in limbs)
         {
-            limb = ((GenomeLimb)(limb2));
             for (j = (limb.links.length - 1); (j > -1); j += -1)
             {
                 clink = ((GenomeLink)(limb.links[j]));
@@ -868,7 +861,7 @@ public class GenomeEvolver : MonoBehaviour
     {
         GenomeLink rlink = null;
         GenomeNeuron nn = null;
-        nn = ((GenomeNeuron)(GenomeEvolver.RandomGenomeNeuron()));
+        nn = GenomeEvolver.RandomGenomeNeuron();
         genome.neurons.Add(nn);
         dynamic flinks = GenomeEvolver.GetFreeInputs(genome.neurons, 0);
         GenomeEvolver.NewRandomLinkBrain(genome, flinks);
@@ -886,7 +879,7 @@ public class GenomeEvolver : MonoBehaviour
     {
         int i = 0;
         int j = 0;
-        dynamic foutputsbrain = null;
+        dynamic finputs = null;
         dynamic flinksbrain = null;
         GenomeLimb rlimb = null;
         GenomeLink rlink = null;
@@ -894,7 +887,6 @@ public class GenomeEvolver : MonoBehaviour
         dynamic scaledprob = prob;
         dynamic limbs = getLimbsAll(genome);
         dynamic newlinks;
-        dynamic llimb;
         GenomeNeuron y;
         foreach (GenomeNeuron neuron in genome.neurons)
         {
@@ -986,23 +978,23 @@ public class GenomeEvolver : MonoBehaviour
             if ((UnityEngine.Random.value < (prob * 3)))
             {
                 rlink2 = ((GenomeLink)(genome.links[UnityEngine.Random.Range(0, genome.links.length - 1)]));
-                llimb = rlink2.outputn;
-                int maxinlink = rlink2.outputi;
+                int outputn = rlink2.outputn;
+                int outputi = rlink2.outputi;
                 rlink2.outputn = rlink.outputn;
                 rlink2.outputi = rlink.outputi;
-                rlink.outputn = llimb;
-                rlink.outputi = maxinlink;
+                rlink.outputn = outputn;
+                rlink.outputi = outputi;
             }
 
             if ((UnityEngine.Random.value < (prob * 3)))
             {
                 rlink2 = ((GenomeLink)(genome.links[UnityEngine.Random.Range(0, genome.links.length - 1)]));
-                dynamic tl = rlink2.inputn;
-                dynamic maxn = rlink2.inputi;
+                dynamic inputn = rlink2.inputn;
+                dynamic inputi = rlink2.inputi;
                 rlink2.inputn = rlink.inputn;
                 rlink2.inputi = rlink.inputi;
-                rlink.inputn = tl;
-                rlink.inputi = maxn;
+                rlink.inputn = inputn;
+                rlink.inputi = inputi;
             }
 
             if ((UnityEngine.Random.value < prob))
@@ -1065,59 +1057,59 @@ public class GenomeEvolver : MonoBehaviour
                 if ((UnityEngine.Random.value < (prob * 1.5f)))
                 {
                     dynamic fl = GenomeEvolver.GetFreeInputs(new UnityScript.Lang.Array(), limb);
-                    foutputsbrain = GetFreeInputs(genome.neurons, limb).Concat(fl, new object[0]).Concat(fl, new object[0]).Concat(fl, new object[0]).Concat(fl, new object[0]).Concat(fl, new object[0]);
-                    if ((foutputsbrain.length > 0))
+                    finputs = GetFreeInputs(genome.neurons, limb).Concat(fl, new object[0]).Concat(fl, new object[0]).Concat(fl, new object[0]).Concat(fl, new object[0]).Concat(fl, new object[0]);
+                    if ((finputs.length > 0))
                     {
-                        dynamic[] flinkslimb = ((dynamic[])(foutputsbrain[UnityEngine.Random.Range(0, foutputsbrain.length - 1)]));
-                        if ((flinkslimb[3].inputsocc[flinkslimb[2]] == 0))
+                        dynamic[] ri = ((dynamic[])(finputs[UnityEngine.Random.Range(0, finputs.length - 1)]));
+                        if ((ri[3].inputsocc[ri[2]] == 0))
                         {
-                            rlink.outputdomain = flinkslimb[0];
-                            rlink.outputn = flinkslimb[1];
-                            rlink.outputi = flinkslimb[2];
-                            flinkslimb[3].inputsocc[flinkslimb[2]] = 1;
+                            rlink.outputdomain = ri[0];
+                            rlink.outputn = ri[1];
+                            rlink.outputi = ri[2];
+                            ri[3].inputsocc[ri[2]] = 1;
                         }
                     }
                 }
 
                 if ((UnityEngine.Random.value < (prob * 1.5f)))
                 {
-                    dynamic linkslb = GenomeEvolver.GetOutputs(new UnityScript.Lang.Array(), limb);
-                    dynamic inputsbrain = GenomeEvolver.GetOutputs(genome.neurons, limb).Concat(linkslb, new object[0]).Concat(linkslb, new object[0]).Concat(linkslb, new object[0]).Concat(linkslb, new object[0]).Concat(linkslb, new object[0]);
-                    if ((inputsbrain.length > 0))
+                    dynamic foutputslimb = GenomeEvolver.GetOutputs(new UnityScript.Lang.Array(), limb);
+                    dynamic foutputs = GenomeEvolver.GetOutputs(genome.neurons, limb).Concat(foutputslimb, new object[0]).Concat(foutputslimb, new object[0]).Concat(foutputslimb, new object[0]).Concat(foutputslimb, new object[0]).Concat(foutputslimb, new object[0]);
+                    if ((foutputs.length > 0))
                     {
-                        flinksbrain = inputsbrain[UnityEngine.Random.Range(0, inputsbrain.length - 1)];
-                        rlink.inputdomain = flinksbrain[0];
-                        rlink.inputn = flinksbrain[1];
-                        rlink.inputi = flinksbrain[2];
+                        dynamic ri2 = foutputs[UnityEngine.Random.Range(0, foutputs.length - 1)];
+                        rlink.inputdomain = ri2[0];
+                        rlink.inputn = ri2[1];
+                        rlink.inputi = ri2[2];
                     }
                 }
 
                 if ((UnityEngine.Random.value < (prob * 3)))
                 {
                     rlink2 = ((GenomeLink)(limb.links[UnityEngine.Random.Range(0, limb.links.length - 1)]));
-                    dynamic tdomain = rlink2.outputdomain;
-                    int maxn1 = rlink2.outputn;
-                    dynamic maxi = rlink2.outputi;
+                    dynamic outputdomain = rlink2.outputdomain;
+                    int outputn = rlink2.outputn;
+                    dynamic outputi = rlink2.outputi;
                     rlink2.outputdomain = rlink.outputdomain;
                     rlink2.outputn = rlink.outputn;
                     rlink2.outputi = rlink.outputi;
-                    rlink.outputdomain = tdomain;
-                    rlink.outputn = maxn1;
-                    rlink.outputi = maxi;
+                    rlink.outputdomain = outputdomain;
+                    rlink.outputn = outputn;
+                    rlink.outputi = outputi;
                 }
 
                 if ((UnityEngine.Random.value < (prob * 3)))
                 {
                     rlink2 = ((GenomeLink)(limb.links[UnityEngine.Random.Range(0, limb.links.length - 1)]));
-                    dynamic tdomain2 = rlink2.inputdomain;
-                    int maxn2 = rlink2.inputn;
-                    int maxi2 = rlink2.inputi;
+                    dynamic inputdomain = rlink2.inputdomain;
+                    int inputn = rlink2.inputn;
+                    int inputi = rlink2.inputi;
                     rlink2.inputdomain = rlink.inputdomain;
                     rlink2.inputn = rlink.inputn;
                     rlink2.inputi = rlink.inputi;
-                    rlink.inputdomain = tdomain2;
-                    rlink.inputn = maxn2;
-                    rlink.inputi = maxi2;
+                    rlink.inputdomain = inputdomain;
+                    rlink.inputn = inputn;
+                    rlink.inputi = inputi;
                 }
 
                 if (((rlink.inputdomain == 0) && (rlink.outputdomain == 0)))
@@ -1272,7 +1264,7 @@ public class GenomeEvolver : MonoBehaviour
 
     public static UnityScript.Lang.Array crossover(dynamic genome1, dynamic genome2, dynamic topoenabled)
     {
-        genome1.fitness = ((float)(0));
+        genome1.fitness = 0;
         genome1.tests = 0;
         genome1.crossovers += 1;
         genome2.crossovers += 1;
@@ -1283,12 +1275,12 @@ public class GenomeEvolver : MonoBehaviour
             tempprob = 0;
         }
 
-        UnityScript.Lang.Array none;
+        UnityScript.Lang.Array offspring;
         if ((UnityEngine.Random.value < tempprob))
         {
             limbCrossover(genome1, genome2);
             linksCleanup(genome1);
-            none = new UnityScript.Lang.Array(new object[] { genome1 });
+            offspring = new UnityScript.Lang.Array(new object[] { genome1 });
         }
 
         else
@@ -1296,21 +1288,21 @@ public class GenomeEvolver : MonoBehaviour
             neuralCrossover(genome1, genome2);
             linksCleanup(genome1);
             linksCleanup(genome2);
-            none = new UnityScript.Lang.Array(new object[] { genome1, genome2 });
+            offspring = new UnityScript.Lang.Array(new object[] { genome1, genome2 });
         }
 
-        return none;
+        return offspring;
     }
 
     [Boo.Lang.DuckTyped()]
     public static object mutate(dynamic genome, dynamic topoenabled)
     {
-        genome.fitness = ((float)(0));
+        genome.fitness = 0;
         genome.tests = 0;
         genome.generations += 1;
         genome.mutations += 1;
-        int avg = countGenome(genome);
-        float prob = ((UnityEngine.Random.value * 2) * MPROB * 1) / avg;
+        int gsize = countGenome(genome);
+        float prob = ((UnityEngine.Random.value * 2) * MPROB * 1) / gsize;
         neuralMutate(genome, (prob * 2));
         morphologicalMutate(genome, prob);
         if ((topoenabled))
@@ -1507,14 +1499,13 @@ public class GenomeEvolver : MonoBehaviour
 
     public static void checkLimbsScale(dynamic genome)
     {
-        bool minimum = true;
         dynamic limbs = getLimbsAll(genome);
         GenomeLimb limb = null;
         int i = 0;
         for (i = 1; (i < limbs.length); i += 1)
         {
             limb = ((GenomeLimb)(limbs[i]));
-            if ((limb.symm == minimum))
+            if (limb.symm)
             {
                 if (((Mathf.Abs((limb.parentpos.x * limb.Parent.scale.x)) < (limb.scale.x / 2))
                             && (Mathf.Abs(limb.parentpos.x) < 0.5f)))

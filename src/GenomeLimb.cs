@@ -44,12 +44,11 @@ public class GenomeLimb
 	}
 	
 	public virtual UnityScript.Lang.Array vtoar(Vector3 v) {
-		return (UnityScript.Lang.Array) new UnityScript.Lang.Array(new float[] {v.x, v.y, v.z});
+		return new UnityScript.Lang.Array(new float[] {v.x, v.y, v.z});
 	}
 	
 	public virtual UnityScript.Lang.Array ToArray() {
-		UnityScript.Lang.Array r = null;
-		r = (UnityScript.Lang.Array) new UnityScript.Lang.Array(new float[] {-1f, limbtype, outputscount, inputscount, inputs[0], inputs[1], inputs[2], inputs[3], inputsocc[0], inputsocc[1], inputsocc[2], inputsocc[3], parentpos.x, parentpos.y, parentpos.z, recursion, recuscale, recupos.x, recupos.y, recupos.z, !(symm) ? 0 : 1, !(fromsym) ? 0 : 1, !(terminal) ? 0 : 1, rot, scale.x, scale.y, scale.z, jointmin, jointmax, jointy, jointz, links.length});
+		UnityScript.Lang.Array r = new UnityScript.Lang.Array(new float[] {-1f, limbtype, outputscount, inputscount, inputs[0], inputs[1], inputs[2], inputs[3], inputsocc[0], inputsocc[1], inputsocc[2], inputsocc[3], parentpos.x, parentpos.y, parentpos.z, recursion, recuscale, recupos.x, recupos.y, recupos.z, !(symm) ? 0 : 1, !(fromsym) ? 0 : 1, !(terminal) ? 0 : 1, rot, scale.x, scale.y, scale.z, jointmin, jointmax, jointy, jointz, links.length});
 		return r;
 	}
 	
@@ -57,33 +56,29 @@ public class GenomeLimb
 		limbtype = (int) ar[1];
 		outputscount = (int) ar[2];
 		inputscount = (int) ar[3];
-		inputs = new float[] {(float) ar[4], (float) ar[5], (float) ar[6], (float) ar[7]};
+		inputs = new float[] {ar[4], ar[5], ar[6], ar[7]};
 		inputsocc[0] = (int) ar[8];
 		inputsocc[1] = (int) ar[9];
 		inputsocc[2] = (int) ar[10];
 		inputsocc[3] = (int) ar[11];
-		parentpos = new Vector3((float) ar[12], (float) ar[13], (float) ar[14]);
+		parentpos = new Vector3(ar[12], ar[13], ar[14]);
 		recursion = (int) ar[15];
-		recuscale = (float) ar[16];
-		recupos = new Vector3((float) ar[17], (float) ar[18], (float) ar[19]);
-		symm = (((ar[20]) != 1 ? 0 : 1) != 0);
-		fromsym = (((ar[21]) != 1 ? 0 : 1) != 0);
-		terminal = (((ar[22]) != 1 ? 0 : 1) != 0);
-		rot = (float) ar[23];
-		scale = new Vector3((float) ar[24], (float) ar[25], (float) ar[26]);
-		jointmin = (float) ar[27];
-		jointmax = (float) ar[28];
-		jointy = (float) ar[29];
-		jointz = (float) ar[30];
+		recuscale = ar[16];
+		recupos = new Vector3(ar[17], ar[18], ar[19]);
+		symm = ar[20] == 1;
+		fromsym = ar[21] == 1;
+		terminal = ar[22] == 1;
+		rot = ar[23];
+		scale = new Vector3(ar[24], ar[25], ar[26]);
+		jointmin = ar[27];
+		jointmax = ar[28];
+		jointy = ar[29];
+		jointz = ar[30];
 	}
 	
 	public virtual GenomeLimb Copy(object newpar
 			) {
-		GenomeLimb newlimb = null;
-		GenomeLimb limb = null;
-		GenomeLink link = null;
-		
-		newlimb = new GenomeLimb();
+		GenomeLimb newlimb = new GenomeLimb();
 		newlimb.Parent = (GenomeLimb) Boo.Lang.Runtime.RuntimeServices.Coerce(newpar, typeof(GenomeLimb));
 		newlimb.limbtype = limbtype;
 		newlimb.outputscount = outputscount;
@@ -103,13 +98,11 @@ public class GenomeLimb
 		newlimb.jointmax = jointmax;
 		newlimb.jointy = jointy;
 		newlimb.jointz = jointz;
-		foreach(object limb_loopVariable in limbs){
-			limb = (GenomeLimb) limb_loopVariable;
+		foreach(GenomeLimb limb in limbs){
 			newlimb.limbs.Add(Boo.Lang.Runtime.RuntimeServices.Invoke(limb, "Copy", new object[1] {newlimb
 			}));
 		}
-		foreach(object link_loopVariable in links){
-			link = (GenomeLink) link_loopVariable;
+		foreach(GenomeLink link in links){
 			newlimb.links.Add(Boo.Lang.Runtime.RuntimeServices.Invoke(link, "Copy", new object[0]));
 		}
 		return newlimb;

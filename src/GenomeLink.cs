@@ -18,9 +18,8 @@ public class GenomeLink
 	}
 	
 	public virtual UnityScript.Lang.Array ToArray() {
-		float[] g = null;
-		g = new float[] {inputdomain, inputn, inputi, outputdomain, outputn, outputi, weight};
-		return (UnityScript.Lang.Array) new UnityScript.Lang.Array(((System.Collections.IEnumerable) (g)));
+		float[] g = new float[] {inputdomain, inputn, inputi, outputdomain, outputn, outputi, weight};
+		return new UnityScript.Lang.Array(g);
 	}
 	
 	public virtual void FromArray(float[] ar) {
@@ -30,12 +29,11 @@ public class GenomeLink
 		outputdomain = (int) ar[3];
 		outputn = (int) ar[4];
 		outputi = (int) ar[5];
-		weight = (float) ar[6];
+		weight = ar[6];
 	}
 	
 	public virtual GenomeLink Copy() {
-		GenomeLink g = null;
-		g = new GenomeLink();
+		GenomeLink g = new GenomeLink();
 		g.inputdomain = inputdomain;
 		g.inputn = inputn;
 		g.inputi = inputi;

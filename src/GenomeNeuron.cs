@@ -19,8 +19,7 @@ public class GenomeNeuron
 	}
 	
 	public virtual UnityScript.Lang.Array ToArray() {
-		UnityScript.Lang.Array arr = null;
-		arr = (UnityScript.Lang.Array) new UnityScript.Lang.Array(new float[] {ntype, inputs[0], inputs[1], inputs[2], inputsocc[0], inputsocc[1], inputsocc[2]});
+		UnityScript.Lang.Array arr = new UnityScript.Lang.Array(new float[] {ntype, inputs[0], inputs[1], inputs[2], inputsocc[0], inputsocc[1], inputsocc[2]});
 		return arr;
 	}
 	
@@ -36,8 +35,7 @@ public class GenomeNeuron
 	}
 	
 	public virtual GenomeNeuron Copy() {
-		GenomeNeuron n = null;
-		n = new GenomeNeuron();
+		GenomeNeuron n = new GenomeNeuron();
 		n.ntype = ntype;
 		n.inputscount = inputscount;
 		n.outputscount = outputscount;
