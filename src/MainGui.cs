@@ -233,8 +233,7 @@ return ;
     public virtual  void  reload(){
         GameObject g = GameObject.Find("settings");
 
-        var script = null as main_menu;
-        script =(main_menu) g.GetComponent("main_menu");
+        var script = (main_menu) g.GetComponent("main_menu");
         main_menu.cont = true;
         script.choseng = RootScript.genopool.Concat(RootScript.fresh);
         Application.LoadLevel("trainground");

@@ -66,7 +66,6 @@ public class actuators : MonoBehaviour
 
     public virtual void Start()
     {
-        Transform transform = this.transform;
         // The smallest scale is floored at 0.35 so the divisor never nears zero. For example, mass
         // 2 with smallest scale 0.25 gives 2 / √0.35 ≈ 3.38.
         maxmotorforce = 1f * rigidbody.mass / Mathf.Sqrt(Mathf.Max(Mathf.Min(transform.localScale.x, transform.localScale.y, transform.localScale.z), 0.35f));
@@ -75,14 +74,12 @@ public class actuators : MonoBehaviour
             maxmotorforce *= 1.5f;
         // JointDrive is a struct, so each change is made on a copy and assigned back to the joint.
         // Spring and maximum force both become 200 times the motor force.
-        float num1 = maxmotorforce * 200f;
-        JointDrive jointDrive1 = ConfigJoint.slerpDrive;
-        jointDrive1.positionSpring = num1;
-        ConfigJoint.slerpDrive = jointDrive1;
-        float num3 = maxmotorforce * 200f;
-        jointDrive1 = ConfigJoint.slerpDrive;
-        jointDrive1.maximumForce = num3;
-        ConfigJoint.slerpDrive = jointDrive1;
+        JointDrive drive = ConfigJoint.slerpDrive;
+        drive.positionSpring = maxmotorforce * 200f;
+        ConfigJoint.slerpDrive = drive;
+        drive = ConfigJoint.slerpDrive;
+        drive.maximumForce = maxmotorforce * 200f;
+        ConfigJoint.slerpDrive = drive;
         // An X range under 5 degrees turns X off and pins it at the midpoint. For example, limits
         // -2 and 2 give -2 + 5 > 2, so velx is 0.
         if (ConfigJoint.lowAngularXLimit.limit + 5f > ConfigJoint.highAngularXLimit.limit)

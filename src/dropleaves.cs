@@ -26,35 +26,35 @@ public class dropleaves : MonoBehaviour
 
     public virtual void drop()
     {
-        object obj = Instantiate(leaf, transform.position, Random.rotation);
+        object leafClone = Instantiate(leaf, transform.position, Random.rotation);
         float x = Random.value + 0.05f;
         // localScale is a Vector3 value, so the setter changes a copy. The propagate call writes
         // that copy back to the clone; without it the new x is lost.
-        object temp1 = UnityRuntimeServices.GetProperty(obj, "localScale");
-        RuntimeServices.SetProperty(temp1, "x", x);
+        object scale = UnityRuntimeServices.GetProperty(leafClone, "localScale");
+        RuntimeServices.SetProperty(scale, "x", x);
         UnityRuntimeServices.PropagateValueTypeChanges(new UnityRuntimeServices.ValueTypeChange[1] {
-            new UnityRuntimeServices.MemberValueTypeChange(obj, "localScale", temp1)
+            new UnityRuntimeServices.MemberValueTypeChange(leafClone, "localScale", scale)
         });
         // y lies between 0.05 and 0.35, so leaves are thinner than they are wide, since x and z
         // each lie between 0.05 and 1.05.
         float y = Random.value * 0.3f + 0.05f;
-        object temp2 = UnityRuntimeServices.GetProperty(obj, "localScale");
-        RuntimeServices.SetProperty(temp2, "y", y);
+        scale = UnityRuntimeServices.GetProperty(leafClone, "localScale");
+        RuntimeServices.SetProperty(scale, "y", y);
         UnityRuntimeServices.PropagateValueTypeChanges(new UnityRuntimeServices.ValueTypeChange[1] {
-            new UnityRuntimeServices.MemberValueTypeChange(obj, "localScale", temp2)
+            new UnityRuntimeServices.MemberValueTypeChange(leafClone, "localScale", scale)
         });
         float z = Random.value + 0.05f;
-        object temp3 = UnityRuntimeServices.GetProperty(obj, "localScale");
-        RuntimeServices.SetProperty(temp3, "z", z);
+        scale = UnityRuntimeServices.GetProperty(leafClone, "localScale");
+        RuntimeServices.SetProperty(scale, "z", z);
         UnityRuntimeServices.PropagateValueTypeChanges(new UnityRuntimeServices.ValueTypeChange[1] {
-            new UnityRuntimeServices.MemberValueTypeChange(obj, "localScale", temp3)
+            new UnityRuntimeServices.MemberValueTypeChange(leafClone, "localScale", scale)
         });
         // Mass is the x, y and z scale multiplied, e.g. 0.55 × 0.2 × 0.45 = 0.0495.
-        object temp4 = RuntimeServices.InvokeBinaryOperator("op_Multiply", RuntimeServices.InvokeBinaryOperator("op_Multiply", UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(obj, "localScale"), "x"), UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(obj, "localScale"), "y")), UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(obj, "localScale"), "z"));
-        object temp5 = UnityRuntimeServices.GetProperty(obj, "rigidbody");
-        RuntimeServices.SetProperty(temp5, "mass", temp4);
+        object mass = RuntimeServices.InvokeBinaryOperator("op_Multiply", RuntimeServices.InvokeBinaryOperator("op_Multiply", UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(leafClone, "localScale"), "x"), UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(leafClone, "localScale"), "y")), UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(leafClone, "localScale"), "z"));
+        object body = UnityRuntimeServices.GetProperty(leafClone, "rigidbody");
+        RuntimeServices.SetProperty(body, "mass", mass);
         UnityRuntimeServices.PropagateValueTypeChanges(new UnityRuntimeServices.ValueTypeChange[1] {
-            new UnityRuntimeServices.MemberValueTypeChange(obj, "rigidbody", temp5)
+            new UnityRuntimeServices.MemberValueTypeChange(leafClone, "rigidbody", body)
         });
     }
 

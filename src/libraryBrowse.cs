@@ -149,7 +149,7 @@ public class libraryBrowse : MonoBehaviour
 						break ;
 			case (7):
 				if(VideoRecorder.capture)
-				  toolbarContent[7] = new  GUIContent((Texture)recordicon, "Record image sequence, will record to:"+ Application.persistentDataPath);
+				  toolbarContent[7] = new GUIContent(recordicon, "Record image sequence, will record to:"+ Application.persistentDataPath);
 				else
 				  toolbarContent[7] = new GUIContent(stopicon, "Stop Recording");
 				VideoRecorder.startStopCapture();

@@ -99,7 +99,7 @@ public class playstage : MonoBehaviour
 		if (c.limbs.length == 0)
 		{
 			((System.Collections.CollectionBase)genopool).RemoveAt(cspect);
-			if (cspect > checked(genopool.length - 2))
+			if (cspect > genopool.length - 2)
 			{
 				cspect = 0;
 			}
@@ -146,39 +146,39 @@ public class playstage : MonoBehaviour
 		}
 		Debug.Log(UnityRuntimeServices.GetProperty(recordarr, "length"));
 		rec = string.Empty;
-		Array array = new Array();
+		Array lines = new Array();
 		System.Collections.IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(recordarr);
 		while (enumerator.MoveNext())
 		{
 			object current = enumerator.Current;
 			rec = "a.append([";
-			int num = 0;
-			while (num < all.length)
+			int index = 0;
+			while (index < all.length)
 			{
-				object obj = all[num];
-				object slice = Boo.Lang.Runtime.RuntimeServices.GetSlice(current, string.Empty, new object[] { num });
+				object limb = all[index];
+				object values = Boo.Lang.Runtime.RuntimeServices.GetSlice(current, string.Empty, new object[] { index });
 				UnityRuntimeServices.Update(enumerator, current);
-				rec = Boo.Lang.Runtime.RuntimeServices.op_Addition(rec, string.Format("[{0},{1},{2},{3},{4},{5},{6},{7},{8}", Boo.Lang.Runtime.RuntimeServices.GetSlice(slice, string.Empty, new object[] { 0 }), Boo.Lang.Runtime.RuntimeServices.GetSlice(slice, string.Empty, new object[] { 1 }), Boo.Lang.Runtime.RuntimeServices.GetSlice(slice, string.Empty, new object[] { 2 }), Boo.Lang.Runtime.RuntimeServices.GetSlice(slice, string.Empty, new object[] { 3 }), Boo.Lang.Runtime.RuntimeServices.GetSlice(slice, string.Empty, new object[] { 4 }), Boo.Lang.Runtime.RuntimeServices.GetSlice(slice, string.Empty, new object[] { 5 }), Boo.Lang.Runtime.RuntimeServices.GetSlice(slice, string.Empty, new object[] { 6 }), Boo.Lang.Runtime.RuntimeServices.GetSlice(slice, string.Empty, new object[] { 7 }), Boo.Lang.Runtime.RuntimeServices.GetSlice(slice, string.Empty, new object[] { 8 })));
+				rec = Boo.Lang.Runtime.RuntimeServices.op_Addition(rec, string.Format("[{0},{1},{2},{3},{4},{5},{6},{7},{8}", Boo.Lang.Runtime.RuntimeServices.GetSlice(values, string.Empty, new object[] { 0 }), Boo.Lang.Runtime.RuntimeServices.GetSlice(values, string.Empty, new object[] { 1 }), Boo.Lang.Runtime.RuntimeServices.GetSlice(values, string.Empty, new object[] { 2 }), Boo.Lang.Runtime.RuntimeServices.GetSlice(values, string.Empty, new object[] { 3 }), Boo.Lang.Runtime.RuntimeServices.GetSlice(values, string.Empty, new object[] { 4 }), Boo.Lang.Runtime.RuntimeServices.GetSlice(values, string.Empty, new object[] { 5 }), Boo.Lang.Runtime.RuntimeServices.GetSlice(values, string.Empty, new object[] { 6 }), Boo.Lang.Runtime.RuntimeServices.GetSlice(values, string.Empty, new object[] { 7 }), Boo.Lang.Runtime.RuntimeServices.GetSlice(values, string.Empty, new object[] { 8 })));
 				if (start)
 				{
-					rec = (string)Boo.Lang.Runtime.RuntimeServices.Coerce(Boo.Lang.Runtime.RuntimeServices.InvokeBinaryOperator("op_Addition", rec, Boo.Lang.Runtime.RuntimeServices.InvokeBinaryOperator("op_Addition", Boo.Lang.Runtime.RuntimeServices.InvokeBinaryOperator("op_Addition", ",\"", UnityRuntimeServices.GetProperty(obj, "name")), "\"")), typeof(string));
+					rec = (string)Boo.Lang.Runtime.RuntimeServices.Coerce(Boo.Lang.Runtime.RuntimeServices.InvokeBinaryOperator("op_Addition", rec, Boo.Lang.Runtime.RuntimeServices.InvokeBinaryOperator("op_Addition", Boo.Lang.Runtime.RuntimeServices.InvokeBinaryOperator("op_Addition", ",\"", UnityRuntimeServices.GetProperty(limb, "name")), "\"")), typeof(string));
 				}
 				rec = Boo.Lang.Runtime.RuntimeServices.op_Addition(rec, "]");
-				if (num < checked(all.length - 1))
+				if (index < all.length - 1)
 				{
 					rec = Boo.Lang.Runtime.RuntimeServices.op_Addition(rec, ",");
 				}
-				num = checked(num + 1);
+				index++;
 			}
 			if (start)
 			{
 				start = !start;
 			}
 			rec = Boo.Lang.Runtime.RuntimeServices.op_Addition(rec, "])\n");
-			array.Add(rec);
+			lines.Add(rec);
 		}
 		rec = Boo.Lang.Runtime.RuntimeServices.op_Addition(rec, string.Empty);
-		Debug.Log(array);
+		Debug.Log(lines);
 	}
 
 	
@@ -189,10 +189,10 @@ public class playstage : MonoBehaviour
 			return;
 		}
 		recordarr.Add(new Array());
-		for (int i = 0; i < all.length; i = checked(i + 1))
+		for (int i = 0; i < all.length; i++)
 		{
 			object obj = all[i];
-			UnityRuntimeServices.Invoke(recordarr[checked(recordarr.length - 1)], "Add", new object[1] { (object)new object[9]
+			UnityRuntimeServices.Invoke(recordarr[recordarr.length - 1], "Add", new object[1] { new object[9]
 			{
 				UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(obj, "position"), "x"),
 				UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(obj, "position"), "y"),

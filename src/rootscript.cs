@@ -43,7 +43,7 @@ public class rootscript : MonoBehaviour {
     {
         Time.maximumDeltaTime= 0.66f;
         spotLight= ((lightfollow)(GameObject.Find("cspot").GetComponent(typeof(lightfollow))));
-        GameObject a = (GameObject)GameObject.Find("settings");
+        GameObject a = GameObject.Find("settings");
         sett = ((main_menu)(a.GetComponent(typeof(main_menu))));
         mycam= GameObject.Find("aMain Camera");
         cf= ((camerafollow)(mycam.GetComponent(typeof(camerafollow))));
@@ -100,7 +100,7 @@ public class rootscript : MonoBehaviour {
         nposition = new Vector3();
         if (fresh.length > 0)
         {
-            genom = ((Genome)(fresh.Shift() as Genome));
+            genom = (Genome)fresh.Shift();
             nposition = ((Vector3)(trainingslots[tslot]));
             nposition.x += ((Random.value - 0.5f) * 20);
             nposition.z += ((Random.value - 0.5f) * 20);
@@ -222,11 +222,11 @@ public class rootscript : MonoBehaviour {
         if (!((champion == null)) && spectChampion)
             creatureCare.activeCreature = champion;
         if (((creatureCare.activeCreature.brain == null)) && (spectChampion == false) && ((creatureCare.livingAr.length > 0)))
-            creatureCare.activeCreature = ((Creature)(creatureCare.livingAr[(creatureCare.livingAr.length - 1)] as Creature));
+            creatureCare.activeCreature = (Creature)creatureCare.livingAr[(creatureCare.livingAr.length - 1)];
         if ((creatureCare.activeCreature.brain != null) && ((creatureCare.activeCreature.limbs.length > 0)))
         {
-            cf.target = ((Transform)(creatureCare.activeCreature.limbs[0] as Transform));
-            spotLight.targetob = ((Transform)(creatureCare.activeCreature.limbs[0] as Transform));
+            cf.target = (Transform)creatureCare.activeCreature.limbs[0];
+            spotLight.targetob = (Transform)creatureCare.activeCreature.limbs[0];
             guiPanel.infoText = ((((((creatureCare.getInfoText(creatureCare.activeCreature) + "\n \n ") + fpsCounter.AverageFrameRate) + " fps \n ") + creatureCare.livingAr.length) + " population"));
         }
     }

@@ -37,14 +37,11 @@ public class videorecorder : UnityEngine.MonoBehaviour
 			{
 				Time.captureFramerate = 25;
 				realFolder = folder;
-				int num = 1;
+				int suffix = 1;
 				while (System.IO.Directory.Exists(realFolder))
 				{
-					realFolder = RuntimeServices.op_Addition(folder, num);
-					checked
-					{
-						num++;
-					}
+					realFolder = RuntimeServices.op_Addition(folder, suffix);
+					suffix++;
 				}
 				System.IO.Directory.CreateDirectory(realFolder);
 			}
